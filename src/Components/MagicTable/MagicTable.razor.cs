@@ -1,0 +1,430 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using ZenlaNia.Core.Essentials.Client.Components.MagicForm.Validators;
+using ZenlaNia.Core.Essentials.Client.Components.MagicTable.Exceptions;
+using ZenlaNia.Core.Essentials.Client.Components.MagicTable.Models;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+using Humanizer;
+using Microsoft.AspNetCore.Components.Forms;
+using MudBlazor.Utilities;
+using MudBlazor;
+using ZenlaNia.Core.Essentials.Shared;
+using ZenlaNia.Core.CriteriaModule.Shared;
+using System.Collections.Concurrent;
+using ZenlaNia.Core.CriteriaModule.Shared.Enums;
+using ZenlaNia.Core.FieldProviderPattern;
+using ZenlaNia.Core.Essentials.Client.Components.MagicForm;
+
+namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable;
+
+public partial class MagicTable<TRowType>
+{
+  #region Inject
+  [Inject] private IJSRuntime JS { get; set; }
+  #endregion
+  
+   #region Props
+  /// <summary>
+  /// Called for every page, sort or search change; the table has no local data, so this must be
+  /// set.
+  /// </summary>
+  [Parameter] public Func<TableState, Task<TableData<TRowType>>> ServerReload { get; set; }
+  [Parameter] public int PageSize { get; set; }
+  [Parameter] public int PageNumber { get; set; }
+  [Parameter] public bool CanSelectMultiple { get; set; }
+  [Parameter] public bool SetupFromRoute { get; set; } = true;
+  /// <summary>
+  /// The model should be calling `MagicTable.ReloadTableData` to force the table to reload with new filter conditions.
+  /// This normally is a set of optional filters like snapshot/system provider dropdown
+  /// </summary>
+  [Parameter] public List<CriteriaRowRequest> AdditionalTableCriteriaToMergeOnRequest { get; set; }
+  /// <summary>
+  /// Fields in the edit model form to update when an update occurs.
+  /// </summary>
+  [Parameter] public IEnumerable<object> FieldsToUpdateOnBulkEdit { get; set; }
+  /// <summary>
+  /// Supply you own context menu to be rendered after the MagicRows default ones. It is recommended that able to you use buttons to trigger
+  /// actions that already exist like - MagicTable.ShowContextMenu, MagicTable.ShowConfirmation
+  /// </summary>
+  [Parameter] public RenderFragment<MagicRowAction<TRowType>> AdditionalContextMenuActions { get; set; }
+
+  /// <summary>
+  /// The user must supply the modal field.
+  /// </summary>
+  [Parameter] public RenderFragment? Modal { get; set; }
+
+  /// <summary>
+  /// Every {action| assigned here will override the defaults.
+  /// </summary>
+  [Parameter] public Action<MagicRowAction<TRowType>> OverrideDefaultRowAction { get; set; } = _ => {};
+
+  /// <summary>
+  /// Override the bulk edit modal callback.
+  /// </summary>
+  [Parameter] public Action<BulkEditMagicRowsPayload<TRowType>> BulkEditFieldsModal { get; set; } = _ => { };
+
+  /// <summary>
+  /// Attributes to apply to the row template - setting the tr and td attributes 
+  /// </summary>
+  [Parameter] public IDictionary<string, object> TableAttributes { get; set; }
+
+  /// <summary>
+  /// Anything that needs to run when using the query string setup. These were default criteria. User can still update/select
+  /// This can be used to PopulateAndSetCriteriaBuilder.
+  /// </summary>
+    [Parameter] public Func<IEnumerable<CriteriaRowRequest>>? OverrideCriteriaOnQueryParams { get; set; }
+  #endregion
+  #region Private
+
+  private Guid? _scrollSelectedItem;
+  private string _searchValue = string.Empty;
+  private string TableUrl { get; set; } = "";
+  private MudTable<TRowType> _table;
+  private HashSet<TRowType> SelectedItems = new();
+  private TableSelectedItemsWrapper SelectedItemsWrapper { get; set; }
+  private bool _setupFromRoute = false;
+
+  //Properties
+  private CriteriaItemType _criteriaItemTypeToAddToChild { get; set; }
+  /// <summary>
+  /// Pairs of (Replacement, RealName) for every replaceable property where both names are present;
+  /// entries missing either are dropped.
+  /// </summary>
+  public List<(string, string)> _exportableFields
+  {
+      get
+      {
+          return Reconstructor.ReplacableProperties
+              .Where(w => w.Replacement != null && w.RealName != null)
+              .Select(s => (s.Replacement!, s.RealName!)).ToList();
+      }
+  }
+  /// <summary>
+  /// Matches the sort property against either the real or the replacement name, ignoring case, and
+  /// always yields the replacement so MudTable labels the column the user sees. Null when nothing
+  /// matches.
+  /// </summary>
+  private string? ColumnToSortByUserFriendlyName =>
+      Reconstructor.ReplacableProperties
+          .FirstOrDefault(x =>
+              (x.RealName?.Equals(SortConfig.PropertyName, StringComparison.InvariantCultureIgnoreCase) ?? false)
+              || (x.Replacement?.Equals(SortConfig.PropertyName, StringComparison.InvariantCultureIgnoreCase) ?? false))
+          ?.Replacement;
+  private async Task<TableData<TRowType>> ServerReloadInternal(TableState state)
+  {
+      //Runs server reload that was passed into the table that was passed into the table
+      return await ServerReload.Invoke(state);
+  }
+  
+  /// <summary>
+  /// List of filtered fields to apply from the query string.
+  /// </summary>
+  private List<CriteriaRowRequest> _initialFiltersFromQueryString = new();
+
+  private bool _displayBulkEditToolbar;
+  private Guid _table_toolBarId = Guid.NewGuid();
+  private Guid _searchBox_Id = Guid.NewGuid();
+  
+  #region CriteriaFilter
+  private ZenlaNia.Core.Essentials.Client.Components.CriteriaBuilder.CriteriaGroup? _criteriaGroup;
+  private ZenlaNia.Core.Essentials.Client.Components.CriteriaBuilder.CriteriaGroup? _retrievedCriteriaGroup;
+  private CriteriaItemType _criteriaBuilderConditionsTypeName;
+  private ExpressionFactory.CriteriaNode _criteriaBuilderConditionData;
+  private ElementReference _elementReference;
+  private Guid _elementKey = Guid.NewGuid();
+  private double _left;
+  private bool _criteriaFilterOpen = false;
+  private bool _criteriaFilterClear = false;
+  
+  #endregion
+
+  /// <summary>
+  /// At most one filter per column identifier; adding a filter first removes any existing one with
+  /// the same identifier.
+  /// </summary>
+  private readonly List<CriteriaRowRequest> _filters = new();
+
+  #endregion
+  protected override  void OnInitialized()
+  {
+      // The wrapper copies the set into its own list, so later changes go through the wrapper, not
+      // SelectedItems.
+      SelectedItemsWrapper = new(SelectedItems.ToList());
+
+      // Runs off the render path and is not awaited; _setupFromRoute becomes true in both
+      // branches, and until then the toolbar, header, rows and pager are not rendered.
+      _ = Task.Run(() =>
+      {
+          //Sets up the table filters, table sorts and pagination.
+          //Stores `_initialFiltersFromQueryString`.
+
+          SetupFromQueryString = SetupFromRoute;
+          if (SetupFromRoute && OverrideCriteriaOnQueryParams is not null)
+          {
+              // The override's criteria replace any filters read from the query string.
+              _initialFiltersFromQueryString = OverrideCriteriaOnQueryParams.Invoke().ToList();
+              _setupFromRoute = true;
+          }
+          else
+          {
+              _setupFromRoute = true;
+              TableUrl = GetTableUrl();
+          }
+      });
+  }
+
+  /// <summary>
+  /// True once at least one row is selected; Value builds a new set on each read.
+  /// </summary>
+  public bool IsTableInSelectedMode => SelectedItemsWrapper.Value.Count > 0;
+
+  /// <inheritdoc />
+  protected override async Task OnAfterRenderAsync(bool firstRender)
+  {
+    if (firstRender)
+    {
+      // A pending scroll is only honoured on the first render, because the rows must exist in the
+      // DOM before the script can find them.
+      if (_scrollSelectedItem is not null)
+      {
+        await ScrollToRowById(_scrollSelectedItem.Value);
+        _scrollSelectedItem = null;
+      }
+    }
+  }
+
+  protected async Task ScrollTableRowToView(Guid rowId)
+  {
+    // Only records the row; the scroll happens later in OnAfterRenderAsync.
+    _scrollSelectedItem = rowId;
+  }
+  
+  private async Task ScrollToRowById(Guid id)
+  {
+    // The script name depends on selection mode, for example ScrollRowIntoViewMultiSelect when
+    // CanSelectMultiple is true and ScrollRowIntoView otherwise.
+    var jsCall = $"ScrollRowIntoView{(CanSelectMultiple ? "MultiSelect" : "")}";
+    await JS.InvokeVoidAsync(jsCall, id.ToString());
+  }
+
+  #region Functions
+
+      #region Methods to send pager and query information outwards to the url (For bookmarking, refreshing, etc)
+
+      /// <summary>
+      /// Indirect callback for PopulateAndSetCriteriaBuilder. This can be used to allow programatic updating of the pager
+      /// from outside this component. This ResetSelectedItemToBulkUpdate
+      /// </summary>
+      /// <param name="filters"></param>
+      /// <param name="goToPage"></param>
+      /// <param name="tableSortConfig"></param>
+      public async Task ReloadTableData(IEnumerable<CriteriaRowRequest>? filters = null, bool goToPage = false, MagicTableSortConfig? tableSortConfig = null)
+      {
+          // Replaces every filter; a null or empty list leaves the table unfiltered.
+          _filters.Clear();
+          var possibleMap = filters?.ToList() ?? new();
+          if (possibleMap.Any()) 
+              _filters.AddRange(possibleMap);
+          await ResetSelectedItemToBulkUpdate();
+
+          // Renders the cleared selection and new filters before the reload, then renders again
+          // once the server data is back.
+          StateHasChanged();
+          await _table.ReloadServerData();
+          StateHasChanged();
+      }
+
+      #endregion
+      #region Filtering
+      protected void OpenCriteriaFilter(string tableField)
+      {
+          // Fresh node first, so a column without a matching field never shows the previous
+          // column's criteria.
+          _criteriaBuilderConditionData = new();
+          ResetModel(_criteriaFilterClear);
+          // Packs the column identifier into the last GUID group, padded with '0' to 12
+          // characters; "price" becomes ...-0000-price0000000. Guid.Parse throws when the
+          // identifier is longer than 12 characters or has characters that are not hex.
+          _elementKey = Guid.Parse($"00000000-0000-0000-0000-{tableField.PadRight(12, '0')}");
+          _elementReference = new ElementReference($"{_elementKey}");
+          _criteriaFilterOpen = true;
+      }
+      
+      private void ResetModel(bool forceReset = false)
+      {
+          // Reverses the packing in OpenCriteriaFilter, lower-casing to match the GUID text; the
+          // '0' padding is not stripped, so the match works only where it equals the stored
+          // identifier.
+          var magicRow = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == _elementKey.ToString().Replace("00000000-0000-0000-0000-", "").ToLower());
+          
+          if (magicRow is null) return;
+
+          // Maps the CLR type name to a criteria kind; Boolean and any unlisted type fall back to
+          // the string kind.
+          _criteriaBuilderConditionsTypeName = magicRow.Field.PropertyType.Name switch
+          {
+              "DateOnly" => CriteriaItemType.CriteriaQueryTypeDate,
+              "DateTime" => CriteriaItemType.CriteriaQueryTypeDateTime,
+              "String" => CriteriaItemType.CriteriaQueryTypeString,
+              "Double" => CriteriaItemType.CriteriaQueryTypeNumeric,
+              "Int32" => CriteriaItemType.CriteriaQueryTypeNumeric,
+              "Boolean" => CriteriaItemType.CriteriaQueryTypeString,
+              _ => CriteriaItemType.CriteriaQueryTypeString,
+          };
+          // Limits the offered conditions to those of the chosen kind; the picked kind gets none.
+          _criteriaBuilderConditionsForSelectedItem = _criteriaBuilderConditionsTypeName switch
+          {
+              CriteriaItemType.CriteriaQueryTypeDate => CriteriaConditionList.OfType<CriteriaConditionItemDate>().OfType<CriteriaConditionItem>().ToList(),
+              CriteriaItemType.CriteriaQueryTypeDateTime => CriteriaConditionList.OfType<CriteriaConditionItemDateTime>().OfType<CriteriaConditionItem>().ToList(),
+              CriteriaItemType.CriteriaQueryTypeString => CriteriaConditionList.OfType<CriteriaConditionItemString>().OfType<CriteriaConditionItem>().ToList(),
+              CriteriaItemType.CriteriaQueryTypeNumeric => CriteriaConditionList.OfType<CriteriaConditionItemNumeric>().OfType<CriteriaConditionItem>().ToList(),
+              CriteriaItemType.CriteriaQueryTypeBool => CriteriaConditionList.OfType<CriteriaConditionItemBoolean>().OfType<CriteriaConditionItem>().ToList(),
+              CriteriaItemType.CriteriaQueryTypePicked => new(),
+              _ => CriteriaConditionList.OfType<CriteriaConditionItem>().ToList()
+          };
+          
+          var isFilterActive = _filters.Any(x => x.Identifier == magicRow.Identifier);
+          
+          // An existing filter for the column is rebuilt into a node tree so the builder reopens
+          // with it; otherwise the builder starts from an empty string node.
+          _criteriaBuilderConditionData = 
+              isFilterActive
+                  ? RecreateCriteriaExpressionNodeFromFilter(_filters.First(x => x.Identifier == magicRow.Identifier))
+                  : new ExpressionFactory.CriteriaNodeString();
+      }
+      protected void CriteriaFilterClickAddFilter(Guid elementId, ZenlaNia.Core.CriteriaModule.Shared.ExpressionFactory.CriteriaNode filterData)
+      {
+          // Built before the lookup so the node tree is converted even when the column is not
+          // found.
+          var requestFilter = CreateTableRowRequestFromNodeCheckedToRequest(filterData);
+        
+          var filterLookup = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == elementId.ToString().Replace("00000000-0000-0000-0000-", "").ToLower());
+          // Any old filter for the column is removed first; the new one is added only when the
+          // column exists and the criteria have data. Applying empty criteria therefore just
+          // removes the filter.
+          if (_filters.Any(x => x.Identifier == filterLookup?.Identifier))
+            _filters.Remove(_filters.First(x => x.Identifier == filterLookup?.Identifier));
+          // NodeHasData is true until CriteriaFilterClickClear is clicked, then it shows a single node 
+          if (filterLookup is not null && NodeHasData(requestFilter.FilterCriteria))
+            _filters.Add(requestFilter with {Identifier = filterLookup.Identifier, LogicalOperator = CriteriaLogicalOperator.And});
+          // The reload is fire-and-forget; the popup closes without waiting for data.
+          _criteriaFilterOpen = false;
+          StateHasChanged();
+          _ = _table.ReloadServerData();
+      }
+      
+      /// <summary>
+      /// Converts a Request Filter Tree back into a Node Filter Tree for rendering criteria builders that are in use. 
+      /// </summary>
+      /// <param name="rowRequest"></param>
+      /// <returns></returns>
+      private ExpressionFactory.CriteriaNode RecreateCriteriaExpressionNodeFromFilter(CriteriaRowRequest rowRequest)
+      {
+          // Unknown item types yield null, and that null is returned to the caller as is.
+          var criteriaNode = CreateNodeFromCriteria(rowRequest.FilterCriteria);
+          return criteriaNode;
+
+          // Recursive: children are rebuilt depth-first, and a child of unknown type is dropped
+          // together with its own subtree.
+          ExpressionFactory.CriteriaNode? CreateNodeFromCriteria(FilterCriteriaRequest request)
+          {
+              var criteriaNode = request.ItemType switch
+              {
+                  CriteriaItemType.CriteriaQueryTypeDate => RecreateNode<ExpressionFactory.CriteriaNodeDate,
+                      CriteriaConditionItemDate>((CriteriaFilterCriteriaRequestDate)request),
+                  CriteriaItemType.CriteriaQueryTypeDateTime => RecreateNode<ExpressionFactory.CriteriaNodeDateTime,
+                      CriteriaConditionItemDateTime>((CriteriaFilterCriteriaRequestDateTime)request),
+                  CriteriaItemType.CriteriaQueryTypeString => RecreateNode<ExpressionFactory.CriteriaNodeString,
+                      CriteriaConditionItemString>((CriteriaFilterCriteriaRequestString)request),
+                  CriteriaItemType.CriteriaQueryTypeNumeric => RecreateNode<ExpressionFactory.CriteriaNodeNumber,
+                      CriteriaConditionItemNumeric>((CriteriaFilterCriteriaRequestNumeric)request),
+                  CriteriaItemType.CriteriaQueryTypeBool => RecreateNode<ExpressionFactory.CriteriaNodeBoolean,
+                      CriteriaConditionItemBoolean>((CriteriaFilterCriteriaRequestBool)request),
+                  CriteriaItemType.CriteriaQueryTypePicked => new ExpressionFactory.CriteriaNodePicked(),
+                  _ => (ExpressionFactory.CriteriaNode?)null
+              };
+              
+              if (criteriaNode is null) return null;
+
+              foreach (var childNode in request.ChildNodes)
+              {
+                  var newChildNode = CreateNodeFromCriteria(childNode);
+                  if(newChildNode is not null)
+                      criteriaNode.ChildNodes.Add(newChildNode);
+              }
+
+              return criteriaNode;
+          }
+          ExpressionFactory.CriteriaNode<TreeNodeType> RecreateNode<TreeNodeType, TConditionItem>(
+              CriteriaFilterCriteriaRequestWithValue<TreeNodeType> request)
+          {
+              // Every rebuilt node is a constant node carrying the request's value.
+              var _TreeNode = new ExpressionFactory.CriteriaNodeConstant<TreeNodeType>();
+              _TreeNode.Value = request.Value;
+
+              // Only Date, String and Numeric data types map across; any other type throws.
+              _TreeNode.CriteriaDataType = request.DataType switch
+              {
+                  CriteriaConditionDataType.Date => CriteriaDataType.Date,
+                  CriteriaConditionDataType.String => CriteriaDataType.String,
+                  CriteriaConditionDataType.Numeric => CriteriaDataType.Number,
+                  _ => throw new ArgumentOutOfRangeException()
+              };
+
+              _TreeNode.Name = ZenlaNia.Core.CriteriaModule.Shared.Distillery<TConditionItem>.Brew(request.Name);
+
+              // Empty, and the NotGreaterThan and NotGreaterThanOrEqual comparators, have no case
+              // here and throw.
+              _TreeNode.CriteriaComparisonType = request.CriteriaComparisonType switch
+              {
+                  CriteriaComparator.Between => CriteriaComparisonType.Between,
+                  CriteriaComparator.Equals => CriteriaComparisonType.Equals,
+                  CriteriaComparator.GreaterThan => CriteriaComparisonType.GreaterThan,
+                  CriteriaComparator.GreaterThanOrEqual => CriteriaComparisonType.GreaterThanOrEqual,
+                  CriteriaComparator.LessThan => CriteriaComparisonType.LessThan,
+                  CriteriaComparator.LessThanOrEqual => CriteriaComparisonType.LessThanOrEqual,
+                  CriteriaComparator.Contains => CriteriaComparisonType.Contains,
+                  CriteriaComparator.NotEmpty => CriteriaComparisonType.NotEmpty,
+                  CriteriaComparator.StartsWith => CriteriaComparisonType.StartsWith,
+                  CriteriaComparator.EndsWith => CriteriaComparisonType.EndsWith,
+                  CriteriaComparator.NotEquals => CriteriaComparisonType.NotEquals,
+                  CriteriaComparator.NotBetween => CriteriaComparisonType.NotBetween,
+                  CriteriaComparator.NotLessThan => CriteriaComparisonType.NotLessThan,
+                  CriteriaComparator.NotLessThanOrEqual => CriteriaComparisonType.NotLessThanOrEqual,
+                  CriteriaComparator.NotContains => CriteriaComparisonType.NotContains,
+                  CriteriaComparator.NotStartsWith => CriteriaComparisonType.NotStartsWith,
+                  CriteriaComparator.NotEndsWith => CriteriaComparisonType.NotEndsWith,
+                  _ => throw new ArgumentOutOfRangeException()
+              };
+              
+              return _TreeNode;
+          }
+      }
+
+      /// <summary>
+      /// The flag is set even when no filter exists; it is then passed to ResetModel the next time
+      /// a filter opens.
+      /// </summary>
+      protected void CriteriaFilterClickClear()
+      {
+          _criteriaFilterClear = true;
+          var magicRow = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == _elementKey.ToString().Replace("00000000-0000-0000-0000-", "").ToLower());
+          // Only an active filter triggers removal, closing the popup and a reload; otherwise the
+          // popup stays open.
+          if (magicRow is not null && _filters.Any(x => x.Identifier == magicRow.Identifier))
+          {
+              _filters.Remove(_filters.First(x => x.Identifier == magicRow.Identifier));
+              _criteriaFilterOpen = false;
+              StateHasChanged();
+              _ = _table.ReloadServerData();
+          }
+      }
+      #endregion
+  #endregion
+}
