@@ -124,7 +124,7 @@ public class LoadingComponent : ComponentBase
 		_timer.Elapsed  += TimerEvent;
 
 		// A static event subscription. The component never unsubscribes.
-		Shared.ApiClient.GlobalAsyncHandler.TasksChanged += GlobalAsyncHandlerOnTasksChanged;
+		ZenlaNia.Core.Shared.ApiClient.GlobalAsyncHandler.TasksChanged += GlobalAsyncHandlerOnTasksChanged;
 
 		base.OnInitialized();
 	}

@@ -29,15 +29,15 @@ public class ChipInput : ComponentBase
 		builder.AddAttribute(3, "InnerPadding", false);
 		builder.AddAttribute(4, "ChildContent", (RenderFragment) (fieldBuilder =>
 		{
-			fieldBuilder.OpenComponent<MudChipSet>(5);
+			fieldBuilder.OpenComponent<MudChipSet<string>>(5);
 			fieldBuilder.AddAttribute(6, "AllClosable", true);
 			fieldBuilder.AddAttribute(7, "Class", "chip-input");
-			fieldBuilder.AddAttribute(8, "OnClose", EventCallback.Factory.Create<MudChip>(this, chip => TagRemoved?.Invoke(chip.Text)));
+			fieldBuilder.AddAttribute(8, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, chip => TagRemoved?.Invoke(chip.Text)));
 			fieldBuilder.AddAttribute(9, "ChildContent", (RenderFragment) (chipsBuilder =>
 			{
 				foreach (var tag in Tags)
 				{
-					chipsBuilder.OpenComponent<MudChip>(10);
+					chipsBuilder.OpenComponent<MudChip<string>>(10);
 					chipsBuilder.AddAttribute(11, "Text", tag);
 					chipsBuilder.CloseComponent();
 				}

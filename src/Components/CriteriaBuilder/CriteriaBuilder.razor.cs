@@ -211,7 +211,7 @@ public class CriteriaBuilder : ComponentBase
             var dialog = DialogService.Show<ConfirmCloseDialog>("Confirm Delete", parameters);
             var result = await dialog.Result;
             // Cancelling the dialog keeps the current value and raises no change.
-            if (!result.Cancelled)
+            if (!result.Canceled)
             {
                 Value = null;
                 OnChanged();

@@ -77,11 +77,6 @@ public class Field<TItem> : FieldBase
     }
 }
 
-public enum FieldSizeHint
-{
-    Tiny, Small, Default, Large
-}
-
 /// <summary>
 /// Order of checks matters: type rules win over key rules, so an int named "note" is Tiny, not
 /// Large.

@@ -203,7 +203,7 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
             DialogResult result = await dialogRef.Result;
 
             // Any dialog result that is not cancelled leaves without saving.
-            if (!result.Cancelled)
+            if (!result.Canceled)
             {
                 // Navigates back through the browser history, not the Blazor router, so the
                 // previous page is reloaded from history.

@@ -3,7 +3,6 @@ using ZenlaNia.Core.Shared.Client.StateManagement;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using ZenlaNia.Core.Shared.Client.Helpers;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 

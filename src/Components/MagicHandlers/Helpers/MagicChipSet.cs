@@ -73,16 +73,16 @@ public class MagicChipSet : ComponentBase
                 fieldBuilder.OpenElement(11, "div");
                 fieldBuilder.AddAttribute(12, "style", "display: flex; flex-direction: row; margin: auto");
 
-                fieldBuilder.OpenComponent<MudChipSet>(13);
+                fieldBuilder.OpenComponent<MudChipSet<string>>(13);
                 fieldBuilder.AddAttribute(14, "AllClosable", true);
-                fieldBuilder.AddAttribute<MudChip>(15, "OnClose", EventCallback.Factory.Create<MudChip>(this, Closed));
+                fieldBuilder.AddAttribute<MudChip<string>>(15, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, Closed));
                 fieldBuilder.AddAttribute(16, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
                     // Each stored key is mapped to its display name. A key missing from LookupKeys
                     // makes IndexOf return -1, and the indexer then throws.
                     foreach (var chipText in List.Select(s => MapToDisplayValue(s)))
                     {
-                        chipBuilder.OpenComponent<MudChip>(17);
+                        chipBuilder.OpenComponent<MudChip<string>>(17);
                         chipBuilder.AddAttribute(18, "Text", chipText);
                         chipBuilder.CloseComponent();
                     }
@@ -180,7 +180,7 @@ public class MagicChipSet : ComponentBase
         EmitListChanged();
     }
 
-    public void Closed(MudChip chip)
+    public void Closed(MudChip<string> chip)
     {
         // The chip's Text is the display name, so it is mapped back to the key before removal.
         List.Remove(MapToListValue(chip.Text));

@@ -80,7 +80,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
             builder.AddAttribute(8, "DateFormat", DateFormat);
             builder.AddAttribute(9, "Disabled", ReadOnly);
             builder.AddAttribute(10, "HelperText", HelperText);
-            builder.AddAttribute(11, "InputVariant", Variant);
+            builder.AddAttribute(11, "Variant", Variant);
             builder.AddAttribute(12, "Required", Required);
             builder.CloseComponent();
             builder.CloseElement();
@@ -100,8 +100,8 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
                 builder.AddAttribute(19, "TimeFormat", TimeFormat);
                 builder.AddAttribute(20, "AmPm", AmPm);
                 builder.AddAttribute(21, "Disabled", ReadOnly);
-                builder.AddAttribute(22, "InputVariant", Variant);
-                builder.AddAttribute(23, "InputIcon", Icons.Material.Filled.Alarm);
+                builder.AddAttribute(22, "Variant", Variant);
+                builder.AddAttribute(23, "AdornmentIcon", Icons.Material.Filled.Alarm);
                 // Inside the TimeEnabled branch, so this is effectively just Required.
                 builder.AddAttribute(24, "Required", Required && TimeEnabled);
                 builder.CloseComponent();

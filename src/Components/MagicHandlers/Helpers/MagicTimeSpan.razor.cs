@@ -39,7 +39,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
             builder.AddAttribute(3, "Variant", ReadOnly ? Variant.Filled : Variant.Outlined);
             builder.AddAttribute(4, "HelperText", ReadOnly ? "You cannot edit this field" : "");
             builder.AddAttribute(5, "Adornment", Adornment.End);
-            builder.AddAttribute(6, "AdornmentIcon", Icons.Filled.Edit);
+            builder.AddAttribute(6, "AdornmentIcon", Icons.Material.Filled.Edit);
             builder.AddAttribute(7, "OnAdornmentClick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDialog));
             builder.AddAttribute(8, "ChildContent", (RenderFragment)(fieldContent =>
             {
@@ -52,8 +52,8 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 
             builder.OpenComponent<MudDialog>(9);
             builder.AddAttribute(10, "Options", _dialogOptions);
-            builder.AddAttribute(11, "IsVisible", _editVisible);
-            builder.AddAttribute(12, "IsVisibleChanged", EventCallback.Factory.Create<bool>(this, (bool visible) => _editVisible = visible));
+            builder.AddAttribute(11, "Visible", _editVisible);
+            builder.AddAttribute(12, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool visible) => _editVisible = visible));
             builder.AddAttribute(13, "DialogContent", (RenderFragment)(content =>
             {
                 content.AddMarkupContent(0, "<h2>Set Default Value</h2>");

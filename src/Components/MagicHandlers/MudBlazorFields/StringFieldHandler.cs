@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 using ZenlaNia.Core.FieldProviderPattern;
+using FieldType = ZenlaNia.Core.Essentials.Client.Components.MagicForm.FieldType;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.MudBlazorFields;
 

@@ -15,7 +15,7 @@ using Microsoft.AspNetCore.Components;
 using ZenlaNia.Core.Essentials.Shared.Models;
 using ZenlaNia.Core.Shared.Generics;
 
-public partial class MagicForm<TItem>
+public partial class MagicEditForm<TItem>
 {
     #region Inject
     

@@ -23,7 +23,7 @@ using ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable;
 
-public partial class MagicTable<TRowType>
+public partial class MagicRows<TRowType>
 {
   #region Inject
   [Inject] private IJSRuntime JS { get; set; }
