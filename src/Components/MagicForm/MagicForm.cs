@@ -111,7 +111,7 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
                 {
                     zoneBuilder.OpenComponent<MagicFormEditZone<TItem>>(34);
                     zoneBuilder.AddAttribute(35, "EditContext", EditContext);
-                    zoneBuilder.AddAttribute(36, "Item", data);
+                    zoneBuilder.AddAttribute(36, "Data", data);
                     // Unsectioned fields are always shown above the tabs; the tabs appear only
                     // when at least one section exists.
                     zoneBuilder.AddAttribute(37, "Fields", GetFieldsNotInAnySection());
@@ -138,7 +138,7 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
                                 {
                                     zoneBuilder.OpenComponent<MagicFormEditZone<TItem>>(46);
                                     zoneBuilder.AddAttribute(47, "EditContext", EditContext);
-                                    zoneBuilder.AddAttribute(48, "Item", data);
+                                    zoneBuilder.AddAttribute(48, "Data", data);
                                     zoneBuilder.AddAttribute(49, "Fields", GetFieldsForSection(sectionElement));
                                     zoneBuilder.CloseComponent();
                                 }));
