@@ -65,7 +65,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
 
             builder.OpenComponent<MudTable<TItem>>(5);
             builder.AddAttribute(6, "Elevation", 0);
-            builder.AddAttribute(7, "ServerData", new Func<TableState, Task<TableData<TItem>>>(Search));
+            builder.AddAttribute(7, "ServerData", new Func<TableState, CancellationToken, Task<TableData<TItem>>>((state, _) => Search(state)));
             builder.AddAttribute(8, "Hover", true);
             builder.AddAttribute(9, "Dense", true);
             builder.AddAttribute(10, "MultiSelection", EnableCheckbox);
