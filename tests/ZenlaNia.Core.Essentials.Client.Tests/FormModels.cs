@@ -40,18 +40,26 @@ internal class SchemaApi : ICriteriaApi
 {
     public List<string> Asked { get; } = new();
 
+    /// <summary>
+    /// Replaces the schema's attribute of the same name.
+    /// </summary>
+    public AttributeSchema? Extra { get; set; }
+
     public Task<CriteriaSchema> GetSchema(string schemaName)
     {
         Asked.Add(schemaName);
-        return Task.FromResult(new CriteriaSchema
+        var schema = new CriteriaSchema
         {
             AvailableAttributes =
             {
                 new AttributeSchema { Name = "Age", GroupingKey = "Person", InputType = "numeric", Operations = { "greaterThan", "equals" } },
                 new AttributeSchema { Name = "Country", GroupingKey = "Person", InputType = "dropdown", Operations = { "equals" }, Values = new() { "NZ", "AU" } },
-                new AttributeSchema { Name = "Coupon", InputType = "text", Operations = { "equals" }, Parameters = new() { new ParameterSchema { Name = "Currency" } } }
+                new AttributeSchema { Name = "Coupon", InputType = "text", Operations = { "equals" }, Parameters = new() { new ParameterSchema { Name = "Currency", InputType = "text" } } }
             }
-        });
+        };
+        if (Extra is not null)
+            schema.AvailableAttributes[schema.AvailableAttributes.FindIndex(a => a.Name == Extra.Name)] = Extra;
+        return Task.FromResult(schema);
     }
 }
 

@@ -54,14 +54,14 @@ public class MenuAndDialogTests : MudTestContext
             }));
 
         cut.FindAll(".mud-list-item")[0].Click();
-        Assert.Contains("Pear", cut.Find(".multimenu__submenu").TextContent);
+        cut.WaitForAssertion(() => Assert.Contains("Pear", cut.Find(".multimenu__submenu").TextContent));
 
         cut.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Veg")).Click();
-        Assert.Equal("Kale", cut.Find(".multimenu__submenu").TextContent.Trim());
+        cut.WaitForAssertion(() => Assert.Equal("Kale", cut.Find(".multimenu__submenu").TextContent.Trim()));
 
         cut.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Kale")).Click();
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".multimenu__menu")));
         Assert.Equal(new[] { "Kale" }, picked);
-        Assert.Empty(cut.FindAll(".multimenu__menu"));
     }
 
     [Fact]

@@ -64,7 +64,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.CriteriaBuilder
         {
             // Resolved once at initialization, so a later change of Criteria to another attribute
             // keeps the old schema entry.
-            var attribute = Schema.Schema.AvailableAttributes.FirstOrDefault(attr => attr.Name == Criteria!.AttributeName);
+            var attribute = Schema?.Schema.AvailableAttributes.FirstOrDefault(attr => attr.Name == Criteria!.AttributeName);
 
             if (attribute is not null)
             {
