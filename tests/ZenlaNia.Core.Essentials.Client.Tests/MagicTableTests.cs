@@ -52,6 +52,7 @@ public class MagicTableTests : MudTestContext
         cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("tbody tr").Count));
         Assert.Equal("0/10/ ASC/", Request(_requests.Last()));
         Assert.Equal(new[] { "Name", "Price", "Notes" }, cut.FindAll("thead th").Select(th => th.TextContent.Trim()));
+        Assert.Single(cut.FindAll("thead tr"));
 
         cut.FindAll(".mud-table-sort-label")[1].Click();
         cut.WaitForAssertion(() => Assert.Equal("0/10/Price ASC/", Request(_requests.Last())));

@@ -114,9 +114,12 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
                     toolbar.CloseComponent();
                 }
             }));
+            // The header is made of MudTHeadRow rows, which MudTable takes as they are only with CustomHeader.
+            builder.AddAttribute(28, "CustomHeader", true);
             builder.AddAttribute(38, "HeaderContent", (RenderFragment)(header =>
             {
                 header.OpenComponent<MudTHeadRow>(39);
+                header.AddAttribute(39, "Checkable", EnableCheckbox);
                 header.AddAttribute(40, "ChildContent", (RenderFragment)(headerRow =>
                 {
                     foreach (var column in GetColumns())
