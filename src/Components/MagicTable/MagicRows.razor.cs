@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
-using ZenlaNia.Core.Essentials.Client.Components.MagicForm.Validators;
-using ZenlaNia.Core.Essentials.Client.Components.MagicTable.Exceptions;
 using ZenlaNia.Core.Essentials.Client.Components.MagicTable.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -27,6 +25,7 @@ public partial class MagicRows<TRowType>
 {
   #region Inject
   [Inject] private IJSRuntime JS { get; set; }
+  [Inject] private NavigationManager NavigationManager { get; set; }
   #endregion
   
    #region Props
@@ -35,6 +34,10 @@ public partial class MagicRows<TRowType>
   /// set.
   /// </summary>
   [Parameter] public Func<TableState, Task<TableData<TRowType>>> ServerReload { get; set; }
+  /// <summary>
+  /// Renders the cells of one row.
+  /// </summary>
+  [Parameter] public RenderFragment<TRowType> RowContent { get; set; }
   [Parameter] public int PageSize { get; set; }
   [Parameter] public int PageNumber { get; set; }
   [Parameter] public bool CanSelectMultiple { get; set; }
@@ -79,6 +82,22 @@ public partial class MagicRows<TRowType>
   /// This can be used to PopulateAndSetCriteriaBuilder.
   /// </summary>
     [Parameter] public Func<IEnumerable<CriteriaRowRequest>>? OverrideCriteriaOnQueryParams { get; set; }
+  /// <summary>
+  /// Property names and the names shown in their place.
+  /// </summary>
+  [Parameter] public MagicRowsReconstructor Reconstructor { get; set; } = new();
+  /// <summary>
+  /// The conditions a column filter can offer.
+  /// </summary>
+  [Parameter] public List<CriteriaConditionItem> CriteriaConditionList { get; set; } = new();
+  /// <summary>
+  /// The quick search text, for the host's ServerReload.
+  /// </summary>
+  public string SearchText => _searchValue;
+  /// <summary>
+  /// The column filters in force and AdditionalTableCriteriaToMergeOnRequest, for the host's ServerReload.
+  /// </summary>
+  public IEnumerable<CriteriaRowRequest> ActiveFilters => _filters.Concat(AdditionalTableCriteriaToMergeOnRequest ?? new());
   #endregion
   #region Private
 
@@ -89,6 +108,15 @@ public partial class MagicRows<TRowType>
   private HashSet<TRowType> SelectedItems = new();
   private TableSelectedItemsWrapper SelectedItemsWrapper { get; set; }
   private bool _setupFromRoute = false;
+  private bool SetupFromQueryString { get; set; }
+  private MagicTableSortConfig SortConfig { get; set; } = new();
+  private List<CriteriaConditionItem> _criteriaBuilderConditionsForSelectedItem = new();
+
+  /// <summary>
+  /// One column per public property of the row type, sorted on by its name.
+  /// </summary>
+  private IEnumerable<MagicRowField> VisibleMagicRowFields => typeof(TRowType).GetProperties()
+      .Select(p => new MagicRowField { Identifier = p.Name, Field = p, CanSort = true, CriteriaComparatorType = p.Name });
 
   //Properties
   private CriteriaItemType _criteriaItemTypeToAddToChild { get; set; }
@@ -137,7 +165,7 @@ public partial class MagicRows<TRowType>
   private CriteriaItemType _criteriaBuilderConditionsTypeName;
   private ExpressionFactory.CriteriaNode _criteriaBuilderConditionData;
   private ElementReference _elementReference;
-  private Guid _elementKey = Guid.NewGuid();
+  private string _elementKey = "";
   private double _left;
   private bool _criteriaFilterOpen = false;
   private bool _criteriaFilterClear = false;
@@ -169,6 +197,7 @@ public partial class MagicRows<TRowType>
           {
               // The override's criteria replace any filters read from the query string.
               _initialFiltersFromQueryString = OverrideCriteriaOnQueryParams.Invoke().ToList();
+              _filters.AddRange(_initialFiltersFromQueryString);
               _setupFromRoute = true;
           }
           else
@@ -176,13 +205,35 @@ public partial class MagicRows<TRowType>
               _setupFromRoute = true;
               TableUrl = GetTableUrl();
           }
+          InvokeAsync(StateHasChanged);
       });
   }
 
   /// <summary>
-  /// True once at least one row is selected; Value builds a new set on each read.
+  /// True once at least one row is selected.
   /// </summary>
   public bool IsTableInSelectedMode => SelectedItemsWrapper.Value.Count > 0;
+
+  private void OnTableSelectedItemsChanged(HashSet<TRowType> selectedItems) => SelectedItemsWrapper.Value = selectedItems;
+
+  private List<string> GetBulkEditFieldsAsString() =>
+      FieldsToUpdateOnBulkEdit?.Select(f => f switch { FieldBase field => field.Key, Field field => field.Key, _ => f.ToString()! }).ToList() ?? new();
+
+  private async Task OnSearch(string text)
+  {
+      _searchValue = text;
+      await _table.ReloadServerData();
+  }
+
+  private void OrderByCreate(MagicTableSortConfig sortConfig) => SortConfig = sortConfig;
+
+  private string GetTableUrl() => NavigationManager.Uri;
+
+  private Task ResetSelectedItemToBulkUpdate()
+  {
+      SelectedItemsWrapper.Value = new();
+      return Task.CompletedTask;
+  }
 
   /// <inheritdoc />
   protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -247,21 +298,16 @@ public partial class MagicRows<TRowType>
           // Fresh node first, so a column without a matching field never shows the previous
           // column's criteria.
           _criteriaBuilderConditionData = new();
+          // The open filter is known by its column identifier, which ResetModel looks up.
+          _elementKey = tableField;
           ResetModel(_criteriaFilterClear);
-          // Packs the column identifier into the last GUID group, padded with '0' to 12
-          // characters; "price" becomes ...-0000-price0000000. Guid.Parse throws when the
-          // identifier is longer than 12 characters or has characters that are not hex.
-          _elementKey = Guid.Parse($"00000000-0000-0000-0000-{tableField.PadRight(12, '0')}");
-          _elementReference = new ElementReference($"{_elementKey}");
+          _elementReference = new ElementReference(_elementKey);
           _criteriaFilterOpen = true;
       }
       
       private void ResetModel(bool forceReset = false)
       {
-          // Reverses the packing in OpenCriteriaFilter, lower-casing to match the GUID text; the
-          // '0' padding is not stripped, so the match works only where it equals the stored
-          // identifier.
-          var magicRow = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == _elementKey.ToString().Replace("00000000-0000-0000-0000-", "").ToLower());
+          var magicRow = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == _elementKey);
           
           if (magicRow is null) return;
 
@@ -298,13 +344,13 @@ public partial class MagicRows<TRowType>
                   ? RecreateCriteriaExpressionNodeFromFilter(_filters.First(x => x.Identifier == magicRow.Identifier))
                   : new ExpressionFactory.CriteriaNodeString();
       }
-      protected void CriteriaFilterClickAddFilter(Guid elementId, ZenlaNia.Core.CriteriaModule.Shared.ExpressionFactory.CriteriaNode filterData)
+      protected void CriteriaFilterClickAddFilter(string elementId, ZenlaNia.Core.CriteriaModule.Shared.ExpressionFactory.CriteriaNode filterData)
       {
           // Built before the lookup so the node tree is converted even when the column is not
           // found.
           var requestFilter = CreateTableRowRequestFromNodeCheckedToRequest(filterData);
         
-          var filterLookup = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == elementId.ToString().Replace("00000000-0000-0000-0000-", "").ToLower());
+          var filterLookup = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == elementId);
           // Any old filter for the column is removed first; the new one is added only when the
           // column exists and the criteria have data. Applying empty criteria therefore just
           // removes the filter.
@@ -408,13 +454,71 @@ public partial class MagicRows<TRowType>
       }
 
       /// <summary>
+      /// Converts a Node Filter Tree into a Request Filter Tree, the reverse of
+      /// RecreateCriteriaExpressionNodeFromFilter. Nodes that hold no compared value are left out.
+      /// </summary>
+      private CriteriaRowRequest CreateTableRowRequestFromNodeCheckedToRequest(ExpressionFactory.CriteriaNode node)
+      {
+          return new CriteriaRowRequest("", CriteriaLogicalOperator.And, CreateRequestFromNode(node));
+
+          FilterCriteriaRequest? CreateRequestFromNode(ExpressionFactory.CriteriaNode treeNode)
+          {
+              FilterCriteriaRequest? request = treeNode switch
+              {
+                  ExpressionFactory.CriteriaNodeConstant<ExpressionFactory.CriteriaNodeDate> date =>
+                      CreateRequest<CriteriaFilterCriteriaRequestDate, ExpressionFactory.CriteriaNodeDate>(date),
+                  ExpressionFactory.CriteriaNodeConstant<ExpressionFactory.CriteriaNodeDateTime> dateTime =>
+                      CreateRequest<CriteriaFilterCriteriaRequestDateTime, ExpressionFactory.CriteriaNodeDateTime>(dateTime),
+                  ExpressionFactory.CriteriaNodeConstant<ExpressionFactory.CriteriaNodeString> text =>
+                      CreateRequest<CriteriaFilterCriteriaRequestString, ExpressionFactory.CriteriaNodeString>(text),
+                  ExpressionFactory.CriteriaNodeConstant<ExpressionFactory.CriteriaNodeNumber> number =>
+                      CreateRequest<CriteriaFilterCriteriaRequestNumeric, ExpressionFactory.CriteriaNodeNumber>(number),
+                  ExpressionFactory.CriteriaNodeConstant<ExpressionFactory.CriteriaNodeBoolean> boolean =>
+                      CreateRequest<CriteriaFilterCriteriaRequestBool, ExpressionFactory.CriteriaNodeBoolean>(boolean),
+                  ExpressionFactory.CriteriaNodePicked => new FilterCriteriaRequest { ItemType = CriteriaItemType.CriteriaQueryTypePicked },
+                  _ => null
+              };
+
+              if (request is null) return null;
+
+              foreach (var childNode in treeNode.ChildNodes)
+              {
+                  var childRequest = CreateRequestFromNode(childNode);
+                  if (childRequest is not null)
+                      request.ChildNodes.Add(childRequest);
+              }
+
+              return request;
+          }
+
+          TRequest CreateRequest<TRequest, TreeNodeType>(ExpressionFactory.CriteriaNodeConstant<TreeNodeType> treeNode)
+              where TRequest : CriteriaFilterCriteriaRequestWithValue<TreeNodeType>, new() => new()
+          {
+              Value = treeNode.Value,
+              Name = (treeNode.Name as CriteriaConditionItem)?.Name ?? "",
+              DataType = treeNode.CriteriaDataType switch
+              {
+                  CriteriaDataType.Date => CriteriaConditionDataType.Date,
+                  CriteriaDataType.Number => CriteriaConditionDataType.Numeric,
+                  _ => CriteriaConditionDataType.String
+              },
+              CriteriaComparisonType = Enum.Parse<CriteriaComparator>(treeNode.CriteriaComparisonType.ToString())
+          };
+      }
+
+      /// <summary>
+      /// True when the filter holds a criteria to send.
+      /// </summary>
+      private static bool NodeHasData(FilterCriteriaRequest? request) => request is not null;
+
+      /// <summary>
       /// The flag is set even when no filter exists; it is then passed to ResetModel the next time
       /// a filter opens.
       /// </summary>
       protected void CriteriaFilterClickClear()
       {
           _criteriaFilterClear = true;
-          var magicRow = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == _elementKey.ToString().Replace("00000000-0000-0000-0000-", "").ToLower());
+          var magicRow = VisibleMagicRowFields.FirstOrDefault(x => x.Identifier == _elementKey);
           // Only an active filter triggers removal, closing the popup and a reload; otherwise the
           // popup stays open.
           if (magicRow is not null && _filters.Any(x => x.Identifier == magicRow.Identifier))

@@ -19,4 +19,44 @@ public static class ExpressionFactory
     {
         public T? Value { get; set; }
     }
+
+    /// <summary>
+    /// A criteria node that compares against a fixed value; Name is the condition chosen for it.
+    /// </summary>
+    public class CriteriaNodeConstant<T> : CriteriaNode<T>
+    {
+        public object? Name { get; set; }
+    }
+
+    public class CriteriaNodeString : CriteriaNode<string>
+    {
+        public CriteriaNodeString() => CriteriaDataType = CriteriaDataType.String;
+    }
+
+    public class CriteriaNodeDate : CriteriaNode<DateTime?>
+    {
+        public CriteriaNodeDate() => CriteriaDataType = CriteriaDataType.Date;
+    }
+
+    public class CriteriaNodeDateTime : CriteriaNode<DateTime?>
+    {
+        public CriteriaNodeDateTime() => CriteriaDataType = CriteriaDataType.DateTime;
+    }
+
+    public class CriteriaNodeNumber : CriteriaNode<decimal?>
+    {
+        public CriteriaNodeNumber() => CriteriaDataType = CriteriaDataType.Number;
+    }
+
+    public class CriteriaNodeBoolean : CriteriaNode<bool?>
+    {
+        public CriteriaNodeBoolean() => CriteriaDataType = CriteriaDataType.Boolean;
+    }
+
+    /// <summary>
+    /// A node whose values were picked from a list rather than compared.
+    /// </summary>
+    public class CriteriaNodePicked : CriteriaNode<List<string>>
+    {
+    }
 }
