@@ -12,7 +12,6 @@ using ZenlaNia.Core.Essentials.Client.Components.MagicForm.Validators;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 using Microsoft.AspNetCore.Components;
-using ZenlaNia.Core.Essentials.Shared.Models;
 using ZenlaNia.Core.Shared.Generics;
 
 public partial class MagicEditForm<TItem>
@@ -23,6 +22,8 @@ public partial class MagicEditForm<TItem>
     /// JS runtime for interop calls from the form.
     /// </summary>
     [Inject] protected IJSRuntime js { get; set; }
+
+    [Inject] private MudBlazor.IScrollManager ScrollManager { get; set; }
 
     #endregion
 
@@ -100,6 +101,73 @@ public partial class MagicEditForm<TItem>
     public Action? CancelCallback { get; set; }
 
     /// <summary>
+    /// After a check that failed, the first error is scrolled into view.
+    /// </summary>
+    [Parameter] public bool ScrollErrorAfterValidation { get; set; } = true;
+
+    /// <summary>
+    /// Throws when the form's model holds no item to check.
+    /// </summary>
+    [Parameter] public bool ThrowIfModelIsWrong { get; set; }
+
+    /// <summary>
+    /// True once a created item was submitted and the form holds a fresh one.
+    /// </summary>
+    public bool FreshlyCreated { get; private set; }
+
+    /// <summary>
+    /// The item edited.
+    /// </summary>
+    public TItem ItemInstance => Model.Instance;
+
+    private Template<TItem>? _model;
+    private Template<TItem> Model => _model ??= Template ?? new Template<TItem>(PresetData);
+    private bool _submitting;
+    private MagicFormValidationMapItem? _errorLocation;
+    private MagicFormValidationMap DefaultErrors { get; } = new();
+
+    /// <summary>
+    /// This form takes its fields from Fields, not from a FieldProvider.
+    /// </summary>
+    protected override Task OnInitializedAsync()
+    {
+        OnInitializedInternal();
+        return Task.CompletedTask;
+    }
+
+    private IEnumerable<Field<TItem>> VisibleFields(MagicFormEditMode editMode) => FilterFields(Fields, editMode);
+
+    /// <summary>
+    /// The fields shown in the edit mode: those not hidden.
+    /// </summary>
+    private static IEnumerable<Field<TItem>> FilterFields(IEnumerable<Field<TItem>>? fields, MagicFormEditMode editMode) =>
+        fields?.Where(field => field.Visible).ToList() ?? new List<Field<TItem>>();
+
+    private void StoreFormLocation(MagicFormValidationMapItem error) => _errorLocation = error;
+
+    private void CheckIfShouldTrySetFocus()
+    {
+        if (_errorLocation is null)
+            return;
+
+        _ = ScrollManager.ScrollIntoViewAsync($"#{_errorLocation.Id}", MudBlazor.ScrollBehavior.Smooth);
+        _errorLocation = null;
+    }
+
+    /// <summary>
+    /// In Create mode the form moves on to a fresh item, so the next submit creates another.
+    /// </summary>
+    private bool ReFreshCreatedItem()
+    {
+        if (EditMode != MagicFormEditMode.Create)
+            return false;
+
+        _model = new Template<TItem>(Activator.CreateInstance<TItem>());
+        WireEditContext();
+        return true;
+    }
+
+    /// <summary>
     /// Fields are filtered by EditMode before the edit context is made, so fields hidden in this
     /// mode never take part.
     /// </summary>
@@ -136,7 +204,7 @@ public partial class MagicEditForm<TItem>
             // Every visible field gets a default error message registered before validation.
             foreach (var field in VisibleFields(EditMode))
             {
-                DefaultErrors.AddToMagicFormErrors(field.Identifier, "Invalid data, please re-enter.");
+                DefaultErrors.AddToMagicFormErrors(field.Key, "Invalid data, please re-enter.");
             }
 
             //If there is a defined validator validate and move on
@@ -157,9 +225,8 @@ public partial class MagicEditForm<TItem>
                 await MagicFormErrorMerger.SetMagicFormErrorsFromMudFormErrorsAsync(EditContext, ScrollErrorAfterValidation, ThrowIfModelIsWrong);
             }
 
-            // The value is passed on unchanged, and the branch below treats false as invalid; the
-            // two must stay in step.
-            IsValid = MagicFormErrorMerger.AreThereAnyErrors();
+            // The form is valid when no source reported an error.
+            IsValid = !MagicFormErrorMerger.AreThereAnyErrors();
 
             if (IsValid is false)
             {

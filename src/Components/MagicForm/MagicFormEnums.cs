@@ -18,4 +18,12 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicForm
         Small,
         Large
     }
+    /// <summary>
+    /// Whether a form creates a new item or edits one.
+    /// </summary>
+    public enum MagicFormEditMode
+    {
+        Create,
+        Edit
+    }
 }
