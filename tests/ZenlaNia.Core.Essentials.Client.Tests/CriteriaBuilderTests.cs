@@ -37,7 +37,7 @@ public class CriteriaBuilderTests : MudTestContext
     }
 
     [Fact]
-    public void Builds_an_expression_from_the_schema()
+    public async Task Builds_an_expression_from_the_schema()
     {
         var cut = RenderBuilder(null);
         cut.Find("button").Click();
@@ -58,7 +58,7 @@ public class CriteriaBuilderTests : MudTestContext
         Assert.Equal("or", root.Operator);
 
         var operators = cut.FindComponents<MudSelect<string>>().First(s => s.Instance.Label == "Operator");
-        operators.InvokeAsync(() => operators.Instance.ValueChanged.InvokeAsync("equals"));
+        await operators.InvokeAsync(() => operators.Instance.ValueChanged.InvokeAsync("equals"));
         var age = cut.FindComponents<MudTextField<int>>().Single();
         age.Find("input").Change("30");
         var currency = cut.FindComponents<CriteriaInput>().Single(i => i.Instance.Label == "Currency");

@@ -143,7 +143,7 @@ public class FieldEditorTests : MudTestContext
     }
 
     [Fact]
-    public void The_html_and_markdown_editors_start_their_scripts_and_hand_edits_back()
+    public async Task The_html_and_markdown_editors_start_their_scripts_and_hand_edits_back()
     {
         var edits = new List<string>();
         var html = Render<HtmlEditor>(p => p.Add(x => x.Value, "<b>hi</b>").Add(x => x.ValueChanged, edits.Add));
@@ -153,8 +153,8 @@ public class FieldEditorTests : MudTestContext
         Assert.Equal("<b>hi</b>", JSInterop.VerifyInvoke("createHtmlEditor").Arguments[1]);
         JSInterop.VerifyInvoke("injectMde");
         Assert.Equal("*hi*", JSInterop.VerifyInvoke("createMde").Arguments[1]);
-        html.InvokeAsync(() => html.Instance.UpdateValue("<i>new</i>"));
-        markdown.InvokeAsync(() => markdown.Instance.UpdateValue("_new_"));
+        await html.InvokeAsync(() => html.Instance.UpdateValue("<i>new</i>"));
+        await markdown.InvokeAsync(() => markdown.Instance.UpdateValue("_new_"));
 
         Assert.Equal(new[] { "<i>new</i>", "_new_" }, edits);
         Assert.Contains("<b>hi</b>", html.Find(".html-editor").InnerHtml);

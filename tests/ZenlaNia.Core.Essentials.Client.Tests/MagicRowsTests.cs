@@ -63,7 +63,7 @@ public class MagicRowsTests : MudTestContext
     }
 
     [Fact]
-    public void Bulk_edit_hands_the_selected_rows_and_field_to_the_host()
+    public async Task Bulk_edit_hands_the_selected_rows_and_field_to_the_host()
     {
         BulkEditMagicRowsPayload<Stock>? payload = null;
         var cut = RenderRows(p => p
@@ -75,7 +75,7 @@ public class MagicRowsTests : MudTestContext
         cut.FindAll("tbody input[type=checkbox]")[2].Change(true);
         cut.WaitForAssertion(() => Assert.Contains("2 selected", cut.Find("label").TextContent));
         var bulkEdit = cut.FindComponents<MudSelect<string>>().Single(s => s.Instance.Label == "Bulk Edit");
-        cut.InvokeAsync(() => bulkEdit.Instance.ValueChanged.InvokeAsync("Price"));
+        await cut.InvokeAsync(() => bulkEdit.Instance.ValueChanged.InvokeAsync("Price"));
 
         Assert.Equal("Price", payload!.Field);
         Assert.Equal(new[] { "S01", "S03" }, payload.Items.Cast<Stock>().Select(s => s.Name).OrderBy(n => n));

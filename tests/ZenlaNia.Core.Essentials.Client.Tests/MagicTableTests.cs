@@ -59,7 +59,7 @@ public class MagicTableTests : MudTestContext
 
         cut.Find(".mud-toolbar input").Input("T2");
         cut.WaitForAssertion(() => Assert.Equal("0/10/Price ASC/T2", Request(_requests.Last())));
-        Assert.Equal(6, cut.FindAll("tbody tr").Count);
+        cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("tbody tr").Count));
 
         cut.Find(".mud-toolbar input").Input("T");
         cut.WaitForAssertion(() => Assert.Equal("0/10/Price ASC/T", Request(_requests.Last())));
