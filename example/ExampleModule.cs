@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using ZenlaNia.Core.Shared.ClientModuleConfiguration;
 
 namespace ZenlaNia.Core.Essentials.Client.Example;
