@@ -20,13 +20,18 @@ window.removeCookie = key => {
     document.cookie = `${encodeURIComponent(key)}=; path=/; expires=Thu, 01 Jan 1970 00:00:00 GMT`;
 };
 
-// HtmlEditor: the element itself is the editor; every edit hands its HTML back.
+// HtmlEditor: an editable element of the script's own, beside the one Blazor renders (hidden), is
+// the editor; it starts with the value and every edit hands its HTML back.
 window.injectHtmlEditor = () => { };
 
 window.createHtmlEditor = (element, value, dotNetRef) => {
-    element.contentEditable = 'true';
-    element.classList.add('html-editor__content');
-    element.addEventListener('input', () => dotNetRef.invokeMethodAsync('UpdateValue', element.innerHTML));
+    const editor = document.createElement('div');
+    editor.contentEditable = 'true';
+    editor.className = 'html-editor__content';
+    editor.innerHTML = value ?? '';
+    element.hidden = true;
+    element.after(editor);
+    editor.addEventListener('input', () => dotNetRef.invokeMethodAsync('UpdateValue', editor.innerHTML));
 };
 
 // MarkdownEditor: the textarea is the editor; every edit hands its text back.
