@@ -30,25 +30,29 @@ public class FieldEditorTests : MudTestContext
     public void MudlessForm_edits_through_the_bootstrap_inputs()
     {
         Services.AddBootstrapFieldHandlers();
-        var plain = new Plain();
+        var plain = new Plain { Starts = new DateTime(2027, 1, 5), Active = true };
         Plain? updated = null;
         var cut = Render<MudlessForm<Plain>>(p => p
             .Add(x => x.Key, "1")
             .Add(x => x.FieldProvider, new FieldProvider<Plain>())
             .Add(x => x.Get, () => Task.FromResult(plain))
             .Add(x => x.Create, Task.FromResult)
-            .Add(x => x.Update, item => Task.FromResult(updated = item)));
+            .Add(x => x.Update, item => Task.FromResult(updated = item))
+            .AddChildContent<Section<Plain>>(s => s.Add(x => x.Title, "Schedule").Add(x => x.Show, "Starts, Active")));
 
+        Assert.Equal("2027-01-05T00:00", Assert.Single(cut.FindAll("input#Starts")).GetAttribute("value"));
+        Assert.True(Assert.Single(cut.FindAll("input#Active")).HasAttribute("checked"));
         cut.Find("input#Name").Change("Ada");
         cut.Find("input#Quantity").Change("42");
         cut.Find("input#Starts").Change("2024-05-03T14:30");
-        cut.Find("input#Active").Change(true);
+        cut.Find("input#Active").Change(false);
         cut.Find("select#Tier").Change("High");
         Assert.Equal(new[] { "Low", "High" }, cut.FindAll("select#Tier option").Select(o => o.TextContent));
+        Assert.False(cut.Find("input#Active").HasAttribute("checked"));
         cut.FindAll("button").Single(b => b.TextContent == "Save").Click();
 
         Assert.Same(plain, updated);
-        Assert.Equal(("Ada", 42, new DateTime(2024, 5, 3, 14, 30, 0), true, "High"), (plain.Name, plain.Quantity, plain.Starts, plain.Active, plain.Tier));
+        Assert.Equal(("Ada", 42, new DateTime(2024, 5, 3, 14, 30, 0), false, "High"), (plain.Name, plain.Quantity, plain.Starts, plain.Active, plain.Tier));
     }
 
     [Fact]

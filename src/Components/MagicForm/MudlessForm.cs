@@ -55,9 +55,7 @@ public class MudlessForm<TItem> : MagicFormBase<TItem>
                     __builder3.OpenComponent<MagicFormEditZone<TItem>>(24);
                     __builder3.AddAttribute(25, "EditContext", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.Forms.EditContext>(EditContext));
                     __builder3.AddAttribute(26, "Data", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(data));
-                    // GetFields returns every visible field, including those that sections also
-                    // show, so such fields appear twice.
-                    __builder3.AddAttribute(27, "Fields", GetFields());
+                    __builder3.AddAttribute(27, "Fields", GetFieldsNotInAnySection());
                     __builder3.CloseComponent();
                 }));
                 __builder2.CloseComponent();

@@ -27,9 +27,8 @@ public class BooleanFieldHandler : IMagicFieldHandler
             builder.OpenElement(count++, "input");
             builder.AddAttribute(count++, "class", "form-check-input");
             builder.AddAttribute(count++, "id", field.Key);
-            // The value comes in through the value attribute rather than checked, and changes pass
-            // args.Value to setValue without conversion.
-            builder.AddAttribute(count++, "value", getValue());
+            // The box shows the value through checked, and a change passes what the box now shows.
+            builder.AddAttribute(count++, "checked", getValue());
             builder.AddAttribute(count++, "type", "checkbox");
             builder.AddAttribute(count++, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, (args) => setValue(args.Value)));
 

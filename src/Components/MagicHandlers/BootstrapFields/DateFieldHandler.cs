@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 using ZenlaNia.Core.FieldProviderPattern;
@@ -10,8 +11,7 @@ public class DateFieldHandler : IMagicFieldHandler
 {
     public bool CanRender(Field field)
     {
-        // This matches the same four types as the MudBlazor date handler, but nullable and offset
-        // values reach the input without any conversion.
+        // This matches the same four types as the MudBlazor date handler.
         return field.Type == typeof(DateTime)
             || field.Type == typeof(DateTime?)
             || field.Type == typeof(DateTimeOffset)
@@ -29,9 +29,9 @@ public class DateFieldHandler : IMagicFieldHandler
             builder.OpenElement(count++, "input");
             builder.AddAttribute(count++, "class", "form-control");
             builder.AddAttribute(count++, "id", field.Key);
-            // The raw value is written as the input value, and on change the browser's string is
-            // passed to setValue as it is, not parsed into a DateTime.
-            builder.AddAttribute(count++, "value", getValue());
+            // The value is written in the form datetime-local takes, and on change the browser's
+            // string is passed to setValue as it is, not parsed into a DateTime.
+            builder.AddAttribute(count++, "value", (getValue() as IFormattable)?.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture));
             builder.AddAttribute(count++, "type", "datetime-local");
             builder.AddAttribute(count++, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, (args) => setValue(args.Value)));
 
