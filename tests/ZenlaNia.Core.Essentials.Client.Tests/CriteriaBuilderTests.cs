@@ -60,9 +60,9 @@ public class CriteriaBuilderTests : MudTestContext
         var operators = cut.FindComponents<MudSelect<string>>().First(s => s.Instance.Label == "Operator");
         await operators.InvokeAsync(() => operators.Instance.ValueChanged.InvokeAsync("equals"));
         var age = cut.FindComponents<MudTextField<int>>().Single();
-        age.Find("input").Change("30");
+        await age.Find("input").ChangeAsync("30");
         var currency = cut.FindComponents<CriteriaInput>().Single(i => i.Instance.Label == "Currency");
-        currency.Find("input").Change("EUR");
+        await currency.Find("input").ChangeAsync("EUR");
 
         Assert.Equal(("equals", 30), (root.Operands[0].Operator, root.Operands[0].Value));
         Assert.Equal(new object[] { "EUR" }, root.Operands[2].ParameterValues!);
@@ -85,14 +85,16 @@ public class CriteriaBuilderTests : MudTestContext
         var cut = RenderBuilder(root);
 
         cut.FindAll("button.criteria-group__actions")[1].Click();
-        Assert.Equal(new[] { "equals", "and" }, root.Operands.Select(o => o.Operator));
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "equals", "and" }, root.Operands.Select(o => o.Operator)));
         Pick(cut, 1, "Delete Branch");
-        Assert.Equal(new[] { "Age" }, root.Operands.Select(o => o.AttributeName));
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "Age" }, root.Operands.Select(o => o.AttributeName)));
 
         cut.FindComponents<MudIconButton>().Last().Find("button").Click();
+        _providers.WaitForAssertion(() => Assert.Single(_providers.FindAll("button"), b => b.TextContent == "Cancel"));
         _providers.FindAll("button").Single(b => b.TextContent == "Cancel").Click();
         Assert.Same(root, cut.Instance.Value);
         cut.FindComponents<MudIconButton>().Last().Find("button").Click();
+        _providers.WaitForAssertion(() => Assert.Single(_providers.FindAll("button"), b => b.TextContent == "Delete"));
         _providers.FindAll("button").Single(b => b.TextContent == "Delete").Click();
 
         cut.WaitForAssertion(() => Assert.Null(_changes.Last()));

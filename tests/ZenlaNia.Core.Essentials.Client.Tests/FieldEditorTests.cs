@@ -128,7 +128,7 @@ public class FieldEditorTests : MudTestContext
     }
 
     [Fact]
-    public void MagicChipSet_shows_names_and_stores_ids()
+    public async Task MagicChipSet_shows_names_and_stores_ids()
     {
         var providers = RenderProviders();
         var ids = new List<string> { "g1" };
@@ -139,9 +139,9 @@ public class FieldEditorTests : MudTestContext
             .Add(x => x.LoadData, async () => (await new ExperienceGroupsApi().List(new())).Content));
 
         Assert.Equal("Gold", cut.Find(".mud-chip").TextContent.Trim());
-        cut.Find(".mud-menu button").Click();
-        providers.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Silver")).Click();
-        cut.FindAll(".mud-chip-close-button")[0].Click();
+        await cut.Find(".mud-menu button").ClickAsync(new());
+        await providers.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Silver")).ClickAsync(new());
+        await cut.FindAll(".mud-chip-close-button")[0].ClickAsync(new());
 
         Assert.Equal(new[] { "g1,g2", "g2" }, changes);
     }

@@ -14,6 +14,8 @@ public abstract class MudTestContext : BunitContext, Xunit.IAsyncLifetime
     protected MudTestContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // Waits over real delays (the overlay's 400 ms, a search debounce) must hold on a busy machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         Services.AddMudServices();
     }
 

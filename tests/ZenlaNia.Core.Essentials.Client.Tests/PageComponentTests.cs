@@ -56,9 +56,15 @@ public class PageComponentTests : MudTestContext
             Assert.Empty(cut.FindAll(".overlay__background"));
 
             await cut.InvokeAsync(GlobalAsyncHandler.AsyncStart);
-            cut.WaitForElement(".overlay__background .spinner-border");
-
-            await cut.InvokeAsync(GlobalAsyncHandler.AsyncEnd);
+            try
+            {
+                cut.WaitForElement(".overlay__background .spinner-border");
+            }
+            finally
+            {
+                // Ends the call exactly once, so a failed wait leaves no call running for other tests.
+                await cut.InvokeAsync(GlobalAsyncHandler.AsyncEnd);
+            }
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".overlay__background")));
         }
         finally
