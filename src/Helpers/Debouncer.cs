@@ -24,10 +24,13 @@ public class Debouncer<T>
 
 		set
 		{
-			_value = value;
-			// Every set discards the pending timer, so only the last value in a burst is reported.
-			UnsetTimer();
-			SetTimer();
+			lock (this)
+			{
+				_value = value;
+				// Every set discards the pending timer, so only the last value in a burst is reported.
+				UnsetTimer();
+				SetTimer();
+			}
 		}
 	}
 
@@ -56,8 +59,16 @@ public class Debouncer<T>
 	private void TimerTicked(object? sender, EventArgs e)
 	{
 		// A fired timer is disposed at once, so each value is reported a single time. It runs on a
-		// timer thread.
-		UnsetTimer();
-		ValueUpdated.InvokeAsync(Value!);
+		// timer thread; a timer that a later set already discarded reports nothing.
+		T? value;
+		lock (this)
+		{
+			if (sender != _timer)
+				return;
+
+			UnsetTimer();
+			value = _value;
+		}
+		ValueUpdated.InvokeAsync(value!);
 	}
 }

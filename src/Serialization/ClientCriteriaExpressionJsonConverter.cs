@@ -25,8 +25,11 @@ public class ClientCriteriaExpressionJsonConverter : JsonConverter<ICriteriaExpr
 
     public override void Write(Utf8JsonWriter writer, ICriteriaExpression value, JsonSerializerOptions options)
     {
-        // Writes with default options, not the ones passed in, so camelCase naming and the other
-        // converters do not apply. A value that is not a CriteriaExpressionView is cast to null.
-        JsonSerializer.Serialize(writer, value as CriteriaExpressionView);
+        // Writes the value's own type with the options passed in, less this converter, as Read
+        // reads it.
+        var opts = new JsonSerializerOptions(options);
+        opts.Converters.Remove(this);
+
+        JsonSerializer.Serialize(writer, value, value.GetType(), opts);
     }
 }

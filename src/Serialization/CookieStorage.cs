@@ -1,4 +1,5 @@
 using Microsoft.JSInterop;
+using System.ComponentModel;
 using System.Text;
 using System.Text.Json;
 using ZenlaNia.Core.Shared.Serialization;
@@ -71,9 +72,9 @@ public class CookieStorage : ICookieStorage
 
         if (typeof(T).IsValueType || typeof(T) == typeof(string))
         {
-            // ChangeType throws for a value that cannot be converted, since this path has no
-            // catch. Nullable value types also take this path.
-            return (T)Convert.ChangeType(value, typeof(T));
+            // The type's converter throws for a value that cannot be converted, since this path
+            // has no catch. Nullable value types, enums and Guids also take this path.
+            return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value)!;
         }
 
         try

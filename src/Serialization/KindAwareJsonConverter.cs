@@ -17,11 +17,11 @@ public class KindAwareJsonConverter : JsonConverter<IKindAware>
 
 	public KindAwareJsonConverter(IEnumerable<IKindAware> kindAwareItems)
 	{
-		// Kinds are matched ignoring case under the current culture. Several types may share one
+		// Kinds are matched ignoring case, whatever the current culture. Several types may share one
 		// kind; ResolveKind picks among them by target type.
 		_itemTypeLookup = kindAwareItems.ToLookup(k => k.Kind,
 		                                          e => e.GetType(),
-		                                          StringComparer.CurrentCultureIgnoreCase);
+		                                          StringComparer.OrdinalIgnoreCase);
 
 		_propertyInfo = new ConcurrentDictionary<Type, Dictionary<string, PropertyInfo>>();
 	}
@@ -48,7 +48,7 @@ public class KindAwareJsonConverter : JsonConverter<IKindAware>
 
 			// The kind check ignores case, so "Kind" written by Write is read back, whatever
 			// naming policy produced it.
-			var isKind = string.Equals(propertyName, "kind", StringComparison.CurrentCultureIgnoreCase);
+			var isKind = string.Equals(propertyName, "kind", StringComparison.OrdinalIgnoreCase);
 
 			// "kind" must come first, because properties are set on the instance that the kind
 			// creates. Any other order is rejected.
@@ -127,7 +127,7 @@ public class KindAwareJsonConverter : JsonConverter<IKindAware>
 	/// </summary>
 	private Dictionary<string, PropertyInfo> GetPropertyInfo(Type type) =>
 		_propertyInfo.GetOrAdd(type,
-		                       t => t.GetProperties().ToDictionary(k => k.Name, StringComparer.CurrentCultureIgnoreCase));
+		                       t => t.GetProperties().ToDictionary(k => k.Name, StringComparer.OrdinalIgnoreCase));
 
 	private Type ResolveKind(string kind, Type targetType)
 	{

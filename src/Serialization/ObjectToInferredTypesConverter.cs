@@ -43,8 +43,9 @@ public class ObjectToInferredTypesConverter : JsonConverter<object?>
 				break;
 			default:
 				// Objects, arrays and null become a JsonElement. Clone lets it outlive the
-				// document it came from.
-				result = JsonDocument.ParseValue(ref reader).RootElement.Clone();
+				// document it came from, which is disposed here.
+				using (var document = JsonDocument.ParseValue(ref reader))
+					result = document.RootElement.Clone();
 				break;
 		}
 		return result;

@@ -80,18 +80,25 @@ public class HttpClientCaller : IHttpClientCaller
             Content = JsonContent.Create(request, options: _jsonSerializerOptions)
         };
 
-        // The HTTP call is not wrapped in try/finally, so if SendAsync throws, AsyncEnd is never
-        // called.
+        // The HTTP call is wrapped in try/finally, so AsyncEnd is called even when SendAsync throws.
         GlobalAsyncHandler.AsyncStart();
 
-        var responseMessage = await _httpClient.SendAsync(requestMessage);
+        HttpResponseMessage responseMessage;
+        try
+        {
+            responseMessage = await _httpClient.SendAsync(requestMessage);
+        }
+        finally
+        {
+            GlobalAsyncHandler.AsyncEnd();
+        }
 
-        GlobalAsyncHandler.AsyncEnd();
-
-        // A 204 response returns default(TResult) without reading the body. Other statuses are not
-        // checked, so an error body is parsed as TResult.
+        // A 204 response returns default(TResult) without reading the body. Another status that is
+        // not a success throws instead of parsing an error body as TResult.
         if (responseMessage.StatusCode == System.Net.HttpStatusCode.NoContent)
             return default;
+
+        responseMessage.EnsureSuccessStatusCode();
 
         return await responseMessage.Content.ReadFromJsonAsync<TResult>(options: _jsonSerializerOptions);
     }
@@ -104,12 +111,20 @@ public class HttpClientCaller : IHttpClientCaller
 
         GlobalAsyncHandler.AsyncStart();
             
-        var responseMessage = await HttpClient.SendAsync(requestMessage);
-            
-        GlobalAsyncHandler.AsyncEnd();
+        HttpResponseMessage responseMessage;
+        try
+        {
+            responseMessage = await HttpClient.SendAsync(requestMessage);
+        }
+        finally
+        {
+            GlobalAsyncHandler.AsyncEnd();
+        }
 
         if (responseMessage.StatusCode == System.Net.HttpStatusCode.NoContent)
             return default;
+
+        responseMessage.EnsureSuccessStatusCode();
 
         return await responseMessage.Content.ReadFromJsonAsync<TResult>(options: _jsonSerializerOptions);
     }
@@ -126,9 +141,15 @@ public class HttpClientCaller : IHttpClientCaller
 
         GlobalAsyncHandler.AsyncStart();
 
-        var responseMessage = await HttpClient.SendAsync(requestMessage);
-
-        GlobalAsyncHandler.AsyncEnd();
+        HttpResponseMessage responseMessage;
+        try
+        {
+            responseMessage = await HttpClient.SendAsync(requestMessage);
+        }
+        finally
+        {
+            GlobalAsyncHandler.AsyncEnd();
+        }
 
         // Only 200 and 204 count as success here. Any other status throws, including other 2xx
         // codes such as 201.
@@ -146,9 +167,15 @@ public class HttpClientCaller : IHttpClientCaller
 
         GlobalAsyncHandler.AsyncStart();
 
-        var responseMessage = await HttpClient.SendAsync(requestMessage);
-
-        GlobalAsyncHandler.AsyncEnd();
+        HttpResponseMessage responseMessage;
+        try
+        {
+            responseMessage = await HttpClient.SendAsync(requestMessage);
+        }
+        finally
+        {
+            GlobalAsyncHandler.AsyncEnd();
+        }
 
         if (responseMessage.StatusCode != System.Net.HttpStatusCode.NoContent && responseMessage.StatusCode != System.Net.HttpStatusCode.OK)
         {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -49,6 +50,23 @@ public class ConverterTests
         Assert.Equal(3, Assert.IsType<Square>(drawing.Shapes[1]).Side);
     }
 
+    [Fact]
+    public void Kind_aware_reading_ignores_case_under_a_turkish_culture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+        try
+        {
+            var drawing = JsonSerializer.Deserialize<Drawing>("{\"shapes\":[{\"KIND\":\"CIRCLE\",\"RADIUS\":2}]}", _options)!;
+
+            Assert.Equal(2, Assert.IsType<Circle>(Assert.Single(drawing.Shapes)).Radius);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
     [Theory]
     [InlineData("{\"shapes\":[{\"radius\":2,\"kind\":\"circle\"}]}", "Expecting property: kind as the first property")]
     [InlineData("{\"shapes\":[{\"kind\":\"triangle\"}]}", "Unrecognised kind: triangle")]
@@ -83,6 +101,6 @@ public class ConverterTests
         var leaf = Assert.Single(filter.Operands!);
         Assert.Equal(("equals", "Price", 5L, "EUR"), (leaf.Operator, leaf.AttributeName, leaf.Value, leaf.ParameterValues![0]));
         var written = JsonSerializer.Serialize(new Drawing { Filter = filter }, _options);
-        Assert.Contains("\"filter\":{\"Operator\":\"or\",\"Operands\":[{\"Operator\":\"equals\"", written);
+        Assert.Contains("\"filter\":{\"operator\":\"or\",\"operands\":[{\"operator\":\"equals\"", written);
     }
 }

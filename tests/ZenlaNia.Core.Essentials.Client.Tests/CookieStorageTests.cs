@@ -38,6 +38,8 @@ public class CookieStorageTests
         _js.Setup<string>("getCookie", "broken").SetResult("%%%");
 
         Assert.Equal(3, _cookies.GetItem<int>("count"));
+        Assert.Equal(3, _cookies.GetItem<int?>("count"));
+        Assert.Equal(DayOfWeek.Wednesday, _cookies.GetItem<DayOfWeek>("count"));
         Assert.Equal(new Basket("ada", 2), _cookies.GetItem<Basket>("basket"));
         Assert.Equal(0, _cookies.GetItem<int>("blank"));
         Assert.Null(_cookies.GetItem<Basket>("broken"));

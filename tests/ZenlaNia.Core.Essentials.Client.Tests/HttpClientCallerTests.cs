@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using ZenlaNia.Core.Shared;
@@ -16,7 +17,7 @@ public class HttpClientCallerTests
 
     public HttpClientCallerTests()
     {
-        _handler = new RecordingHandler(_ => _status == HttpStatusCode.OK ? RecordingHandler.Json(new Reply { Total = 3 }) : new HttpResponseMessage(_status));
+        _handler = new RecordingHandler(_ => _status == HttpStatusCode.NoContent ? new HttpResponseMessage(_status) : new HttpResponseMessage(_status) { Content = JsonContent.Create(new Reply { Total = 3 }) });
         _caller = TestHost.Services(_handler, _authState).GetRequiredService<IHttpClientCaller>();
     }
 
@@ -63,6 +64,23 @@ public class HttpClientCallerTests
 
         Assert.Null(await _caller.SendAsync<Reply>(HttpMethod.Get, "api/things"));
         Assert.Null(await _caller.SendAsync<Reply, Reply>(HttpMethod.Put, "api/things", new Reply()));
+    }
+
+    [Fact]
+    public async Task Failed_calls_throw_and_still_end_the_busy_count()
+    {
+        var changes = new List<bool>();
+        EventHandler<bool> record = (_, running) => changes.Add(running);
+        GlobalAsyncHandler.TasksChanged += record;
+        _status = HttpStatusCode.InternalServerError;
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => _caller.SendAsync<Reply>(HttpMethod.Get, "api/things"));
+        await Assert.ThrowsAsync<HttpRequestException>(() => _caller.SendAsync<Reply, Reply>(HttpMethod.Post, "api/things", new Reply()));
+        var offline = TestHost.Services(new RecordingHandler(_ => throw new HttpRequestException("offline")), _authState).GetRequiredService<IHttpClientCaller>();
+        await Assert.ThrowsAsync<HttpRequestException>(() => offline.SendWithoutResponseAsync(HttpMethod.Delete, "api/things/1"));
+        GlobalAsyncHandler.TasksChanged -= record;
+
+        Assert.Equal(new[] { true, false, true, false, true, false }, changes);
     }
 
     [Theory]
