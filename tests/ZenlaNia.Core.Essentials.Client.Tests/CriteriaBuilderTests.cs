@@ -40,7 +40,7 @@ public class CriteriaBuilderTests : MudTestContext
     public async Task Builds_an_expression_from_the_schema()
     {
         var cut = RenderBuilder(null);
-        cut.Find("button").Click();
+        await cut.Find("button").ClickAsync(new());
         var root = Assert.IsType<CriteriaExpressionView>(_changes.Single());
 
         Pick(cut, 0);
@@ -54,7 +54,7 @@ public class CriteriaBuilderTests : MudTestContext
         Assert.IsType<int>(root.Operands[0].Value);
         Assert.Empty(root.Operands![3].Operands!);
 
-        cut.FindAll("button.criteria-group__switch")[0].Click();
+        await cut.FindAll("button.criteria-group__switch")[0].ClickAsync(new());
         Assert.Equal("or", root.Operator);
 
         var operators = cut.FindComponents<MudSelect<string>>().First(s => s.Instance.Label == "Operator");
@@ -102,13 +102,13 @@ public class CriteriaBuilderTests : MudTestContext
     }
 
     [Fact]
-    public void A_parameter_set_past_the_end_of_an_empty_list_is_padded()
+    public async Task A_parameter_set_past_the_end_of_an_empty_list_is_padded()
     {
         var leaf = new CriteriaExpressionView { Operator = "equals", AttributeName = "Coupon", Value = "", Operands = null, ParameterValues = new() };
         _api.Extra = new() { Name = "Coupon", InputType = "text", Operations = { "equals" }, Parameters = new() { new() { Name = "A", InputType = "text" }, new() { Name = "B", InputType = "text" }, new() { Name = "C", InputType = "text" } } };
         var cut = RenderBuilder(new CriteriaExpressionView { Operands = { leaf } });
 
-        cut.FindComponents<CriteriaInput>().Single(i => i.Instance.Label == "C").Find("input").Change("EUR");
+        await cut.FindComponents<CriteriaInput>().Single(i => i.Instance.Label == "C").Find("input").ChangeAsync("EUR");
 
         Assert.Equal(new object?[] { null, null, "EUR" }, leaf.ParameterValues);
     }

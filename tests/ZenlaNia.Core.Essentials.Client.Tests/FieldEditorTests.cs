@@ -82,7 +82,7 @@ public class FieldEditorTests : MudTestContext
         await Choose(true);
         await Choose("High");
         cut.WaitForAssertion(() => Assert.Single(cut.FindComponents<CriteriaBuilder>()));
-        cut.FindComponent<CriteriaBuilder>().Find("button").Click();
+        await cut.FindComponent<CriteriaBuilder>().Find("button").ClickAsync(new());
 
         Assert.Equal((42, 12.5m, DayOfWeek.Monday, true, "High"), (offer.Quantity, offer.Price, offer.Day, offer.Active, offer.Tier));
         Assert.Equal("and", Assert.IsType<CriteriaExpressionView>(offer.Audience).Operator);
