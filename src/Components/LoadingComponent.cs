@@ -12,7 +12,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components;
 /// Shows an overlay while global async tasks run. In development it shows a diagnostic panel with a
 /// countdown instead of the child content.
 /// </summary>
-public class LoadingComponent : ComponentBase
+public class LoadingComponent : ComponentBase, IDisposable
 {
 	/// <summary>
 	/// This attribute matches the scoped CSS for this component. The markup strings below repeat it
@@ -123,10 +123,16 @@ public class LoadingComponent : ComponentBase
 		_timer.Interval =  1000;
 		_timer.Elapsed  += TimerEvent;
 
-		// A static event subscription. The component never unsubscribes.
+		// A static event subscription, ended in Dispose.
 		ZenlaNia.Core.Shared.ApiClient.GlobalAsyncHandler.TasksChanged += GlobalAsyncHandlerOnTasksChanged;
 
 		base.OnInitialized();
+	}
+
+	public void Dispose()
+	{
+		ZenlaNia.Core.Shared.ApiClient.GlobalAsyncHandler.TasksChanged -= GlobalAsyncHandlerOnTasksChanged;
+		_timer?.Dispose();
 	}
 
 	private void DismissOverlay()

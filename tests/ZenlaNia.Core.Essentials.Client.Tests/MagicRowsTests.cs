@@ -103,6 +103,19 @@ public class MagicRowsTests : MudTestContext
     }
 
     [Fact]
+    public async Task Reloading_goes_to_the_page_and_sort_asked_for()
+    {
+        var cut = RenderRows(p => p.Add(x => x.PageNumber, 1));
+        cut.Find("button[aria-label='Next page']").Click();
+        cut.WaitForAssertion(() => Assert.Equal("S11", cut.Find("td.name").TextContent));
+
+        await cut.InvokeAsync(() => cut.Instance.ReloadTableData(goToPage: true, tableSortConfig: new() { PropertyName = "Price", Comparator = "Price", SortDirection = SortDirection.Descending }));
+
+        cut.WaitForAssertion(() => Assert.Equal((1, "Price", SortDirection.Descending), (_reloads.Last().State.Page, _reloads.Last().State.SortLabel, _reloads.Last().State.SortDirection)));
+        cut.WaitForAssertion(() => Assert.Equal("S06", cut.Find("td.name").TextContent));
+    }
+
+    [Fact]
     public async Task A_column_filter_opens_applies_and_clears()
     {
         var cut = RenderRows();
@@ -140,14 +153,18 @@ public class MagicRowsTests : MudTestContext
             base.OnInitialized();
             _ = ScrollTableRowToView(Guid.Parse("7b0e1c7e-0000-4000-8000-000000000001"));
         }
+
+        public Task Scroll(Guid rowId) => ScrollTableRowToView(rowId);
     }
 
     [Fact]
-    public void A_row_asked_for_is_scrolled_into_view_after_the_first_render()
+    public async Task A_row_asked_for_is_scrolled_into_view_after_a_render()
     {
         RenderProviders();
-        Render<ScrollingRows>(p => p.Add(x => x.CanSelectMultiple, true).Add(x => x.ServerReload, _ => Task.FromResult(new TableData<Stock>())));
+        var cut = Render<ScrollingRows>(p => p.Add(x => x.CanSelectMultiple, true).Add(x => x.ServerReload, _ => Task.FromResult(new TableData<Stock>())));
 
         Assert.Equal("7b0e1c7e-0000-4000-8000-000000000001", JSInterop.VerifyInvoke("ScrollRowIntoViewMultiSelect").Arguments[0]);
+        await cut.InvokeAsync(() => cut.Instance.Scroll(Guid.Parse("7b0e1c7e-0000-4000-8000-000000000002")));
+        cut.WaitForAssertion(() => Assert.Equal("7b0e1c7e-0000-4000-8000-000000000002", JSInterop.VerifyInvoke("ScrollRowIntoViewMultiSelect", 2)[1].Arguments[0]));
     }
 }

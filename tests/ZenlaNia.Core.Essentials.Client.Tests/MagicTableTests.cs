@@ -77,6 +77,9 @@ public class MagicTableTests : MudTestContext
 
         cut.WaitForAssertion(() => Assert.Equal("10/5/Price DESC/T", Request(_requests.Single())));
         Assert.Equal("T15", cut.Find("tbody tr td").TextContent.Trim());
+
+        cut.Find("button[aria-label='Next page']").Click();
+        cut.WaitForAssertion(() => Assert.Equal("15/5/Price DESC/T", Request(_requests.Last())));
     }
 
     [Fact]

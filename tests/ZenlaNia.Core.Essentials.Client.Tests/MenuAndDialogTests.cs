@@ -26,19 +26,20 @@ public class MenuAndDialogTests : MudTestContext
 
         void Type(string text, string key)
         {
-            cut.Find("input.chip-input__input").Change(text);
-            cut.Find("input.chip-input__input").KeyUp(new KeyboardEventArgs { Code = key });
+            cut.Find("input.chip-input__input").Input(text);
+            cut.Find("input.chip-input__input").KeyDown(new KeyboardEventArgs { Code = key });
         }
 
         Type(" silver ", "Enter");
         Type("gold", "Enter");
         Type("bronze", "KeyA");
         Type("  ", "Tab");
-        Assert.Equal(new[] { "gold", "silver" }, tags);
+        Type("copper", "Tab");
+        Assert.Equal(new[] { "gold", "silver", "copper" }, tags);
 
         cut.Render();
         cut.FindAll(".mud-chip-close-button")[0].Click();
-        Assert.Equal(new[] { "silver" }, tags);
+        Assert.Equal(new[] { "silver", "copper" }, tags);
     }
 
     [Fact]
@@ -56,6 +57,11 @@ public class MenuAndDialogTests : MudTestContext
         cut.FindAll(".mud-list-item")[0].Click();
         cut.WaitForAssertion(() => Assert.Contains("Pear", cut.Find(".multimenu__submenu").TextContent));
 
+        cut.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Veg")).Click();
+        cut.WaitForAssertion(() => Assert.Equal("Kale", cut.Find(".multimenu__submenu").TextContent.Trim()));
+
+        cut.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Veg")).Click();
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".multimenu__submenu")));
         cut.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Veg")).Click();
         cut.WaitForAssertion(() => Assert.Equal("Kale", cut.Find(".multimenu__submenu").TextContent.Trim()));
 

@@ -44,11 +44,11 @@ public class ChipInput : ComponentBase
 
 				chipsBuilder.OpenElement(12, "input");
 				chipsBuilder.AddAttribute(13, "class", "chip-input__input");
-				chipsBuilder.AddAttribute(14, "onkeyup", EventCallback.Factory.Create<KeyboardEventArgs>(this, MonitorChipInput));
+				chipsBuilder.AddAttribute(14, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, MonitorChipInput));
 				chipsBuilder.AddAttribute(15, "value", BindConverter.FormatValue(_currentTag));
-				// The text is bound on change, while keyup reads it. This relies on change firing
-				// before keyup for Enter and Tab.
-				chipsBuilder.AddAttribute(16, "onchange", EventCallback.Factory.CreateBinder(this, value => _currentTag = value!, _currentTag));
+				// The text is bound on every input, so keydown reads it for Enter and Tab while the
+				// input still has the focus.
+				chipsBuilder.AddAttribute(16, "oninput", EventCallback.Factory.CreateBinder(this, value => _currentTag = value!, _currentTag));
 				chipsBuilder.SetUpdatesAttributeName("value");
 				chipsBuilder.AddAttribute(17, "b-cexngxbqfz");
 				chipsBuilder.CloseElement();

@@ -25,11 +25,12 @@ namespace ZenlaNia.Core.Essentials.Client.Components.Common
             else if (MenuOption.Options != null)
             {
                 // Register that this item wants to open or close the submenu
+                var wasOpen = IsOpen;
                 MenuOpened.InvokeAsync(args);
 
-                // Toggles after the siblings were closed, so clicking an open item closes it
-                // again.
-                IsOpen = !IsOpen;
+                // Toggles from the state before the siblings (this item among them) were closed, so
+                // clicking an open item closes it again.
+                IsOpen = !wasOpen;
 
                 StateHasChanged();
             }

@@ -185,9 +185,9 @@ public partial class MagicRows<TRowType>
       // SelectedItems.
       SelectedItemsWrapper = new(SelectedItems.ToList());
 
-      // Runs off the render path and is not awaited; _setupFromRoute becomes true in both
-      // branches, and until then the toolbar, header, rows and pager are not rendered.
-      _ = Task.Run(() =>
+      // Runs on the renderer's dispatcher, before the first render; _setupFromRoute becomes true in
+      // both branches, and until then the toolbar, header, rows and pager are not rendered.
+      _ = InvokeAsync(() =>
       {
           //Sets up the table filters, table sorts and pagination.
           //Stores `_initialFiltersFromQueryString`.
@@ -238,22 +238,20 @@ public partial class MagicRows<TRowType>
   /// <inheritdoc />
   protected override async Task OnAfterRenderAsync(bool firstRender)
   {
-    if (firstRender)
+    // A pending scroll is honoured after a render, because the rows must exist in the DOM before
+    // the script can find them.
+    if (_scrollSelectedItem is not null)
     {
-      // A pending scroll is only honoured on the first render, because the rows must exist in the
-      // DOM before the script can find them.
-      if (_scrollSelectedItem is not null)
-      {
-        await ScrollToRowById(_scrollSelectedItem.Value);
-        _scrollSelectedItem = null;
-      }
+      await ScrollToRowById(_scrollSelectedItem.Value);
+      _scrollSelectedItem = null;
     }
   }
 
   protected async Task ScrollTableRowToView(Guid rowId)
   {
-    // Only records the row; the scroll happens later in OnAfterRenderAsync.
+    // Records the row and asks for a render; the scroll happens in OnAfterRenderAsync.
     _scrollSelectedItem = rowId;
+    StateHasChanged();
   }
   
   private async Task ScrollToRowById(Guid id)
@@ -283,10 +281,18 @@ public partial class MagicRows<TRowType>
           if (possibleMap.Any()) 
               _filters.AddRange(possibleMap);
           await ResetSelectedItemToBulkUpdate();
+          // A new sort remakes the table, so its headers start from that sort.
+          if (tableSortConfig is not null)
+          {
+              OrderByCreate(tableSortConfig);
+              ResetTable();
+          }
 
           // Renders the cleared selection and new filters before the reload, then renders again
           // once the server data is back.
           StateHasChanged();
+          if (goToPage)
+              _table.NavigateTo(PageNumber);
           await _table.ReloadServerData();
           StateHasChanged();
       }

@@ -23,7 +23,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
     /// parameters prefixed with TItem's type name, so several tables of different item types can
     /// share one page address.
     /// </summary>
-    public class MagicTable<TItem> : ComponentBase
+    public class MagicTable<TItem> : ComponentBase, IDisposable
     {
         [Inject] NavigationManager NavigationManager { get; set; }
 
@@ -72,8 +72,8 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
             builder.AddAttribute(11, "RowsPerPage", rowsPerPage);
             builder.AddAttribute(12, "CurrentPage", currentPage);
             // The string literal "sortLabel" is passed here, not the sortLabel field. The sort
-            // restored from the address reaches the request only through MapStateToSearchRequest
-            // on the first search.
+            // restored from the address reaches the requests through MapStateToSearchRequest until
+            // a header sorts the table.
             builder.AddAttribute(13, "SortLabel", "sortLabel");
             builder.AddMultipleAttributes(14, Attributes);
             builder.AddAttribute(15, "SelectedItems", selectedItems);
@@ -238,7 +238,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
             }
 
             // Restores paging, sort and search from the address before the first load. After that,
-            // it keeps them in step with later navigation.
+            // it keeps them in step with later navigation until the table is disposed.
             NavigationManager.LocationChanged += HandleLocationChanged;
             HandleLocationChanged(this, null);
 
@@ -358,7 +358,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
             var searchReaderRequest = new SearchReaderRequest
             {
                 SearchPattern = string.IsNullOrEmpty(SearchPattern) ? "" : SearchPattern,
-                SortBy = IsFirstSearch == false ? sortedOn : sortLabel ?? sortedOn,
+                SortBy = IsFirstSearch == false && state.SortLabel != null ? sortedOn : sortLabel ?? sortedOn,
                 Skip = state.Page * state.PageSize,
                 Take = state.PageSize
             };
@@ -370,7 +370,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
             // Existing parameters for this item type are dropped before the four current values
             // are re-added, so Add cannot hit duplicate keys.
             var currentQuery = QueryHelpers.ParseQuery(uri.Query)
-                .Where(x => !x.Key.StartsWith(tItem.GetType().Name))
+                .Where(x => !x.Key.StartsWith(tItem.GetType().Name + "."))
                 .ToDictionary(x => x.Key, x => x.Value);
     
             string underscore = tItem.GetType().Name;
@@ -411,7 +411,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
 
             Uri uri = new Uri(NavigationManager.Uri);
             var queryParams = QueryHelpers.ParseQuery(uri.Query)
-                .Where(x => x.Key.StartsWith(tItem.GetType().Name))
+                .Where(x => x.Key.StartsWith(tItem.GetType().Name + "."))
                 .ToDictionary(x => x.Key, x => x.Value.ToString());
 
             if(queryParams.TryGetValue(underscore + ".Take", out string take)){
@@ -432,6 +432,11 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
             if(queryParams.TryGetValue(underscore + ".SearchPattern", out var searchPattern)){
                 SearchPattern = searchPattern;
             }
+        }
+
+        public void Dispose()
+        {
+            NavigationManager.LocationChanged -= HandleLocationChanged;
         }
     }
 }
