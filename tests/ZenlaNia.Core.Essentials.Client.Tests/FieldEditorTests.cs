@@ -7,6 +7,7 @@ using Xunit;
 using ZenlaNia.Core.Essentials.Client.Components.CriteriaBuilder;
 using ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 using ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers;
+using ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.MudBlazorFields;
 using ZenlaNia.Core.Essentials.Client.Startup;
 using ZenlaNia.Core.ExperienceGroupsModule.Shared;
 using ZenlaNia.Core.FieldProviderPattern;
@@ -106,6 +107,23 @@ public class FieldEditorTests : MudTestContext
         cut.FindComponents<MudIconButton>().Last().Find("button").Click();
 
         Assert.Equal(new DateTime?[] { new DateTime(2024, 6, 1, 14, 30, 0), new DateTime(2024, 6, 1, 9, 15, 0), null }, values.Distinct());
+
+        cut.Render(p => p.Add(x => x.Value, new DateTime(2025, 1, 2, 8, 0, 0)));
+        await time.InvokeAsync(() => time.Instance.TimeChanged.InvokeAsync(new TimeSpan(9, 15, 0)));
+        Assert.Equal(new DateTime(2025, 1, 2, 9, 15, 0), values.Last());
+    }
+
+    [Fact]
+    public async Task A_date_with_an_offset_is_written_back_with_that_offset()
+    {
+        RenderProviders();
+        DateTimeOffset? stored = new DateTimeOffset(2024, 5, 3, 10, 0, 0, TimeSpan.FromHours(5));
+        var cut = Render(new DateTimeFieldHandler().GetRenderFragment(new Field<Offer> { Key = "At", DisplayName = "At", Type = typeof(DateTimeOffset) }, new(), () => stored!, value => stored = (DateTimeOffset?)value));
+
+        var picker = cut.FindComponent<MagicDateTime>();
+        await picker.InvokeAsync(() => picker.Instance.ValueChanged.InvokeAsync(new DateTime(2024, 5, 3, 11, 0, 0)));
+
+        Assert.Equal((new DateTime(2024, 5, 3, 11, 0, 0), TimeSpan.FromHours(5)), (stored!.Value.DateTime, stored.Value.Offset));
     }
 
     [Fact]
@@ -131,19 +149,20 @@ public class FieldEditorTests : MudTestContext
     public async Task MagicChipSet_shows_names_and_stores_ids()
     {
         var providers = RenderProviders();
-        var ids = new List<string> { "g1" };
+        var ids = new List<string> { "g1", "gone" };
         var changes = new List<string>();
         var cut = Render<MagicChipSet>(p => p
             .Add(x => x.List, ids)
             .Add(x => x.ListChanged, list => changes.Add(string.Join(",", list)))
             .Add(x => x.LoadData, async () => (await new ExperienceGroupsApi().List(new())).Content));
 
-        Assert.Equal("Gold", cut.Find(".mud-chip").TextContent.Trim());
+        Assert.Equal(new[] { "Gold", "gone" }, cut.FindAll(".mud-chip").Select(c => c.TextContent.Trim()));
         await cut.Find(".mud-menu button").ClickAsync(new());
         await providers.FindAll(".mud-list-item").Single(i => i.TextContent.Contains("Silver")).ClickAsync(new());
         await cut.FindAll(".mud-chip-close-button")[0].ClickAsync(new());
+        await cut.FindAll(".mud-chip-close-button")[0].ClickAsync(new());
 
-        Assert.Equal(new[] { "g1,g2", "g2" }, changes);
+        Assert.Equal(new[] { "g1,gone,g2", "gone,g2", "g2" }, changes);
     }
 
     [Fact]

@@ -57,10 +57,12 @@ public class MagicFormTests : MudTestContext
         Assert.Contains(Services.GetRequiredService<ISnackbar>().ShownSnackbars, s => s.Message == "Saved Changes for 7");
     }
 
-    [Fact]
-    public void Without_a_key_creates_a_new_item_and_goes_back()
+    [Theory]
+    [InlineData(null)]
+    [InlineData("")]
+    public void Without_a_key_creates_a_new_item_and_goes_back(string? key)
     {
-        var cut = RenderForm(null);
+        var cut = RenderForm(key);
 
         cut.FindAll("button").Single(b => b.TextContent == "Save").Click();
 
@@ -98,7 +100,7 @@ public class MagicFormTests : MudTestContext
     }
 
     [Fact]
-    public void Declared_fields_and_sections_shape_the_form()
+    public async Task Declared_fields_and_sections_shape_the_form()
     {
         var cut = RenderForm("7", builder =>
         {
@@ -116,9 +118,32 @@ public class MagicFormTests : MudTestContext
             builder.CloseComponent();
         });
 
-        Assert.Equal("3 left", cut.Find("em").TextContent);
-        Assert.Equal("Timing", cut.Find(".mud-tab").TextContent.Trim());
-        Assert.Equal(10, cut.FindAll("form").First().QuerySelectorAll("form > div > div").Length);
-        Assert.Equal(2, cut.FindAll("form")[1].QuerySelectorAll("form > div > div").Length);
+        for (var pass = 0; pass < 2; pass++)
+        {
+            Assert.Equal("3 left", cut.Find("em").TextContent);
+            Assert.Equal("Timing", cut.Find(".mud-tab").TextContent.Trim());
+            Assert.Equal(10, cut.FindAll("form").First().QuerySelectorAll("form > div > div").Length);
+            Assert.Equal(2, cut.FindAll("form")[1].QuerySelectorAll("form > div > div").Length);
+            await cut.InvokeAsync(() => cut.Instance.Redraw());
+        }
+    }
+
+    public class Blank
+    {
+    }
+
+    [Fact]
+    public void A_model_without_properties_shows_its_declared_fields()
+    {
+        RenderProviders();
+        var cut = Render<MagicForm<Blank>>(p => p
+            .Add(x => x.Key, "1")
+            .Add(x => x.FieldProvider, new FieldProvider<Blank>())
+            .Add(x => x.Get, async () => { await Task.Yield(); return new Blank(); })
+            .Add(x => x.Create, Task.FromResult)
+            .Add(x => x.Update, Task.FromResult)
+            .AddChildContent<Field<Blank>>(f => f.Add(x => x.Key, "Note").Add(x => x.SizeHint, FieldSizeHint.Default).Add(x => x.ChildContent, _ => "<em>a note</em>")));
+
+        cut.WaitForAssertion(() => Assert.Equal("a note", cut.Find("em").TextContent));
     }
 }

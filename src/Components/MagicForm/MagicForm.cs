@@ -181,9 +181,9 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
     {
         if (args.Succeeded)
         {
-            // A null Key is treated as creating a new item, so the message names the humanized
-            // type, e.g. "CustomerOrder" becomes "Customer Order".
-            SnackbarService.Add(Key != null ? $"Saved Changes for {Key}" : $"Successfully Created {data.GetType().Name.Humanize(LetterCasing.Title)}", Severity.Success);
+            // A null or empty Key is treated as creating a new item, so the message names the
+            // humanized type, e.g. "CustomerOrder" becomes "Customer Order".
+            SnackbarService.Add(!string.IsNullOrEmpty(Key) ? $"Saved Changes for {Key}" : $"Successfully Created {data.GetType().Name.Humanize(LetterCasing.Title)}", Severity.Success);
         }
         else
         {

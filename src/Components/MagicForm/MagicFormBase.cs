@@ -77,8 +77,8 @@ public class MagicFormBase<TItem> : ComponentBase
         if (PrepareFieldProvider is not null)
             await PrepareFieldProvider();
         
-        // Rebuilding the list drops any overrides merged by AddField earlier, which is why the
-        // queued fields are replayed below.
+        // Rebuilding the list drops any overrides merged by AddField earlier, which is why every
+        // declared field is replayed below.
         FieldElements = new List<Field<TItem>>();
 
         FieldProvider.GetFields();
@@ -174,7 +174,7 @@ public class MagicFormBase<TItem> : ComponentBase
         var allSectionKeys = SectionElements.SelectMany(se => se.Show?.Split(",").Select(s => s.Trim()).ToArray());
 
         //filter out all fields that are used in sections so they don't show accidentally in the main edit zone anymore
-        return fields.Where(f => !allSectionKeys.Contains(f.Key));
+        return fields.Where(f => !allSectionKeys.Contains(f.Key, StringComparer.CurrentCultureIgnoreCase));
     }
 
     /// <summary>
@@ -217,9 +217,9 @@ public class MagicFormBase<TItem> : ComponentBase
         {
             try
             {
-                // Update is chosen when Key is not null, even if it is empty, while
-                // InitializeFields treats an empty Key as a new record.
-                if (Key is not null)
+                // Update is chosen when Key is set; a null or empty Key made a new record in
+                // InitializeFields, so that one is created.
+                if (!string.IsNullOrEmpty(Key))
                 {
                     SavingChanges = true;
                     data = await Update(data);
@@ -260,16 +260,16 @@ public class MagicFormBase<TItem> : ComponentBase
     public void SetUnsavedChanges(bool unsavedChanges) => UnsavedChanges = unsavedChanges;
 
     /// <summary>
-    /// Called by field children; while FieldElements is empty the field is queued and applied at
-    /// the end of InitializeFields.
+    /// Called by field children; every field is kept and applied again at the end of each
+    /// InitializeFields, and until the first one has begun it is only kept.
     /// </summary>
     protected internal void AddField(Field<TItem> field)
     {
-        if(FieldElements.Count == 0) //the child content with fields hasn't been initialized yet
-        {
+        if(!_fieldsToAdd.Contains(field)) //kept, so that a rebuild of the list applies it again
             _fieldsToAdd.Add(field);
+
+        if(EditContext is null) //this class hasn't been initialized yet
             return;
-        }
 
         //try to find the field based on its identification key
         var f = FieldElements.FirstOrDefault(p => string.Equals(p.Key, field.Key, StringComparison.CurrentCultureIgnoreCase));

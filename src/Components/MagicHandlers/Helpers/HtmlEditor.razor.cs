@@ -4,12 +4,14 @@ using Microsoft.JSInterop;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 {
-    public class HtmlEditor : ComponentBase
+    public class HtmlEditor : ComponentBase, IDisposable
     {
         [Inject]
         private IJSRuntime JSRunTime { get; set; }
 
         private ElementReference _elementReference { get; set; }
+
+        private DotNetObjectReference<HtmlEditor>? _reference;
 
         [Parameter]
         public string Value { get; set; }
@@ -42,7 +44,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 
             if (firstRender)
             {
-                JSRunTime.InvokeVoidAsync("createHtmlEditor", _elementReference, Value, DotNetObjectReference.Create(this));
+                JSRunTime.InvokeVoidAsync("createHtmlEditor", _elementReference, Value, _reference = DotNetObjectReference.Create(this));
             }
 
             return base.OnAfterRenderAsync(firstRender);
@@ -50,11 +52,13 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 
         
         [JSInvokable]
-        public void UpdateValue(string value)
+        public async Task UpdateValue(string value)
         {
             Value = value;
-            ValueChanged.InvokeAsync(value);
+            await ValueChanged.InvokeAsync(value);
         }
+
+        public void Dispose() => _reference?.Dispose();
 
         #endregion
     }

@@ -64,8 +64,7 @@ public class MagicChipSet : ComponentBase
             loadedBuilder.AddAttribute(5, "Disabled", ReadOnly);
             loadedBuilder.AddAttribute(6, "HelperText", HelperText);
             loadedBuilder.AddAttribute(7, "Variant", Variant);
-            // Error shows only after the user has added an item. Removing chips alone never sets
-            // touched.
+            // Error shows only after the user has added or removed an item.
             loadedBuilder.AddAttribute(8, "Error", List.Count == 0 && Required && touched);
             loadedBuilder.AddAttribute(9, "ErrorText", "Required");
             loadedBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(fieldBuilder =>
@@ -79,7 +78,7 @@ public class MagicChipSet : ComponentBase
                 fieldBuilder.AddAttribute(16, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
                     // Each stored key is mapped to its display name. A key missing from LookupKeys
-                    // makes IndexOf return -1, and the indexer then throws.
+                    // shows as itself.
                     foreach (var chipText in List.Select(s => MapToDisplayValue(s)))
                     {
                         chipBuilder.OpenComponent<MudChip<string>>(17);
@@ -184,17 +183,18 @@ public class MagicChipSet : ComponentBase
     {
         // The chip's Text is the display name, so it is mapped back to the key before removal.
         List.Remove(MapToListValue(chip.Text));
+        touched = true;
         EmitListChanged();
     }
 
 
     /// <summary>
     /// Both mappers rely on LookupKeys and LookupValues being parallel lists of equal length. An
-    /// empty LookupValues disables mapping.
+    /// empty LookupValues disables mapping, and an item missing from the lookups maps to itself.
     /// </summary>
     public string MapToDisplayValue(string item)
     {
-        if (LookupValues is not null && LookupValues.Any())
+        if (LookupValues is not null && LookupValues.Any() && LookupKeys.Contains(item))
         {
             return LookupValues[LookupKeys.IndexOf(item)];
         }
@@ -203,7 +203,7 @@ public class MagicChipSet : ComponentBase
 
     public string MapToListValue(string item)
     {
-        if (LookupValues is not null && LookupValues.Any())
+        if (LookupValues is not null && LookupValues.Any() && LookupValues.Contains(item))
         {
             return LookupKeys[LookupValues.IndexOf(item)];
         }

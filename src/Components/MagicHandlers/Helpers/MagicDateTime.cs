@@ -56,8 +56,8 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
         public bool Required { get; set; }
 
         /// <summary>
-        /// Split parts of Value. They are filled only in OnInitialized, so later changes to Value
-        /// from the parent are not reflected in the pickers.
+        /// Split parts of Value. They are filled whenever the parent sets the parameters, so later
+        /// changes to Value from the parent are reflected in the pickers.
         /// </summary>
         private DateTime? _date;
         private TimeSpan? _time;
@@ -124,10 +124,10 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
             builder.CloseElement();
         }
 
-        protected override void OnInitialized()
+        protected override void OnParametersSet()
         {
             SplitDateTime();
-            base.OnInitialized();
+            base.OnParametersSet();
         }
         /// <summary>
         /// async void: callers cannot await this method, and exceptions from ValueChanged are not

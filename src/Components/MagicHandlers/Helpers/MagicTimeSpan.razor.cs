@@ -112,7 +112,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
             _editVisible = true;
         }
 
-        private async void Submit()
+        private async Task Submit()
         {
             Value = new TimeSpan(_days, _hours, _minutes, _seconds);
             await ValueChanged.InvokeAsync(Value);

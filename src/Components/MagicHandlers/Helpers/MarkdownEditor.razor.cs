@@ -4,12 +4,14 @@ using Microsoft.JSInterop;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 {
-    public class MarkdownEditor : ComponentBase
+    public class MarkdownEditor : ComponentBase, IDisposable
     {
         [Inject]
         private IJSRuntime JSRunTime { get; set; }
 
         private ElementReference _elementReference { get; set; }
+
+        private DotNetObjectReference<MarkdownEditor>? _reference;
 
         [Parameter]
         public string Value { get; set; }
@@ -43,18 +45,20 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
         {
             if (firstRender)
             {
-                JSRunTime.InvokeVoidAsync("createMde", _elementReference, Value, DotNetObjectReference.Create(this));
+                JSRunTime.InvokeVoidAsync("createMde", _elementReference, Value, _reference = DotNetObjectReference.Create(this));
             }
             
             return base.OnAfterRenderAsync(firstRender);
         }
 
         [JSInvokable]
-        public void UpdateValue(string value)
+        public async Task UpdateValue(string value)
         {
             Value = value;
-            ValueChanged.InvokeAsync(value);
+            await ValueChanged.InvokeAsync(value);
         }
+
+        public void Dispose() => _reference?.Dispose();
         #endregion
     }
 }

@@ -52,9 +52,9 @@ public class DateTimeFieldHandler : IMagicFieldHandler
             if (field.Type == typeof(DateTimeOffset) || field.Type == typeof(DateTimeOffset?))
             {
                 // DateTimeOffset values are shown as their clock time without the offset, and an
-                // edit is turned back into an offset before setValue is called.
+                // edit is turned back into an offset, the one read, before setValue is called.
                 builder.AddAttribute(count++, nameof(MagicDateTime.Value), GetDateTimeFromOffset((DateTimeOffset?)getValue()));
-                builder.AddAttribute(count++, nameof(MagicDateTime.ValueChanged), EventCallback.Factory.Create<DateTime?>(this, (value) => setValue(GetOffsetFromDateTime(value))));
+                builder.AddAttribute(count++, nameof(MagicDateTime.ValueChanged), EventCallback.Factory.Create<DateTime?>(this, (value) => setValue(GetOffsetFromDateTime(value, ((DateTimeOffset?)getValue())?.Offset))));
             }
 
             builder.AddAttribute(count++, nameof(MagicDateTime.ReadOnly), field.IsReadOnly);
@@ -92,10 +92,12 @@ public class DateTimeFieldHandler : IMagicFieldHandler
     /// <summary>Gets the offset from date time.</summary>
     /// <param name="dateTime">The date time.</param>
     /// <returns>The date time offset.</returns>
-    public DateTimeOffset? GetOffsetFromDateTime(DateTime? dateTime)
+    public DateTimeOffset? GetOffsetFromDateTime(DateTime? dateTime, TimeSpan? offset = null)
     {
-        // Kind is set to Local before the implicit conversion, so the new offset is the browser's
-        // local offset and not the one that was originally read.
+        // The clock time keeps the offset that was read; with none (a null value was read), Kind is
+        // set to Local before the implicit conversion, so the offset is the browser's local one.
+        if (dateTime != null && offset != null)
+            return new DateTimeOffset(DateTime.SpecifyKind((DateTime)dateTime, DateTimeKind.Unspecified), offset.Value);
         return dateTime != null ? DateTime.SpecifyKind((DateTime)dateTime, DateTimeKind.Local) : null;
     }
 }
