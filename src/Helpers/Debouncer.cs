@@ -13,7 +13,7 @@ public class Debouncer<T>
 	private T? _value;
 	private Timer? _timer;
 
-	public Debouncer(int debounceTime = 250)
+	public Debouncer(int debounceTime = DebouncerExtensions.DefaultDebouncerTimer)
 	{
 		_debounceTime = debounceTime;
 	}

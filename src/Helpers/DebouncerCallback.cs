@@ -9,7 +9,7 @@ public class DebouncerCallback<T>
 {
 	private readonly Debouncer<T> _debouncer;
 
-	public DebouncerCallback(Func<T, Task> callback, int debouncerTimer = 250)
+	public DebouncerCallback(Func<T, Task> callback, int debouncerTimer = DebouncerExtensions.DefaultDebouncerTimer)
 	{
 		// The callback is invoked through an EventCallback bound to this object. This object is
 		// not a component, so no render is requested.

@@ -5,7 +5,7 @@ namespace ZenlaNia.Core.Essentials.Client.Helpers
     public static class DebouncerExtensions
     {
         /// <summary>
-        /// Delay in milliseconds, presumably for debounced input.
+        /// The debouncers' default delay, in milliseconds.
         /// </summary>
         public const int DefaultDebouncerTimer = 250;
     }

@@ -2,7 +2,6 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using ZenlaNia.Core.Shared;
 using ZenlaNia.Core.Shared.ApiClient;
-using JsonSerializationOptions = System.Text.Json.JsonSerializerOptions;
 using ZenlaNia.Core.Shared.Client.StateManagement;
 using System.Net.Http.Headers;
 using System.Collections.Concurrent;
@@ -19,7 +18,7 @@ public class HttpClientCaller : IHttpClientCaller
     #region Fields
 
     private readonly HttpClient _httpClient;
-    private readonly JsonSerializationOptions _jsonSerializerOptions;
+    private readonly JsonSerializerOptions _jsonSerializerOptions;
     private readonly IAuthState _authState;
 
     #endregion
@@ -28,7 +27,7 @@ public class HttpClientCaller : IHttpClientCaller
 
     public HttpClientCaller(
         HttpClient httpClient,
-        JsonSerializationOptions jsonSerializerOptions,
+        JsonSerializerOptions jsonSerializerOptions,
         IAuthState authState)
     {
         _httpClient = httpClient;
