@@ -36,23 +36,23 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
     [Inject]
     IEnumerable<IMagicFieldHandler> FieldHandlers { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // The first cascade exposes this form to the declared Field children so they can register
         // themselves before the edit zones render.
-        __builder.OpenComponent<CascadingValue<MagicForm<TItem>>>(0);
-        __builder.AddAttribute(1, "Value", this);
-        __builder.AddAttribute(2, "ChildContent", (RenderFragment)(contentBuilder =>
+        builder.OpenComponent<CascadingValue<MagicForm<TItem>>>(0);
+        builder.AddAttribute(1, "Value", this);
+        builder.AddAttribute(2, "ChildContent", (RenderFragment)(contentBuilder =>
         {
             contentBuilder.AddContent(3, ChildContent);
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
         // Whitespace markup keeps the rendered output matching the equivalent Razor layout.
-        __builder.AddMarkupContent(4, "\r\n\r\n");
+        builder.AddMarkupContent(4, "\r\n\r\n");
 
-        __builder.OpenComponent<ActivityStatusView>(5);
-        __builder.AddAttribute(6, "Monitor", activityMonitor);
-        __builder.AddAttribute(7, "Loaded", (RenderFragment)(loadedBuilder =>
+        builder.OpenComponent<ActivityStatusView>(5);
+        builder.AddAttribute(6, "Monitor", activityMonitor);
+        builder.AddAttribute(7, "Loaded", (RenderFragment)(loadedBuilder =>
         {
             if (data != null)
             {
@@ -151,7 +151,7 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
                 }
             }
         }));
-        __builder.AddAttribute(50, "Loading", (RenderFragment)(loadingBuilder =>
+        builder.AddAttribute(50, "Loading", (RenderFragment)(loadingBuilder =>
         {
             // One skeleton row per public property of TItem, to approximate the form height while
             // loading.
@@ -162,7 +162,7 @@ public class MagicForm<TItem> : MagicFormBase<TItem>, IDisposable
                 loadingBuilder.CloseComponent();
             }
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     protected override void OnInitialized()

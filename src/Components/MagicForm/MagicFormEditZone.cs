@@ -1,6 +1,7 @@
 using ZenlaNia.Core.Essentials.Client.Components.MagicHandlers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 
@@ -9,33 +10,33 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicForm;
 /// </summary>
 public class MagicFormEditZone<TItem> : ComponentBase
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (Fields.Any())
         {
-            __builder.OpenComponent<EditForm>(0);
-            __builder.AddAttribute(1, "EditContext", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.Forms.EditContext>(EditContext));
-            __builder.AddAttribute(2, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder2) => {
-                __builder2.OpenComponent<DataAnnotationsValidator>(3);
-                __builder2.CloseComponent();
-                __builder2.AddMarkupContent(4, "\r\n        ");
-                __builder2.OpenElement(5, "div");
-                __builder2.AddAttribute(6, "style", "color: #f44336; font-weight: 500");
-                __builder2.OpenComponent<ValidationSummary>(7);
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(8, "\r\n        ");
-                __builder2.OpenElement(9, "div");
-                __builder2.AddAttribute(10, "style", "display: flex; flex-wrap: wrap;");
+            builder.OpenComponent<EditForm>(0);
+            builder.AddAttribute(1, "EditContext", EditContext);
+            builder.AddAttribute(2, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder => {
+                formBuilder.OpenComponent<DataAnnotationsValidator>(3);
+                formBuilder.CloseComponent();
+                formBuilder.AddMarkupContent(4, "\r\n        ");
+                formBuilder.OpenElement(5, "div");
+                formBuilder.AddAttribute(6, "style", "color: #f44336; font-weight: 500");
+                formBuilder.OpenComponent<ValidationSummary>(7);
+                formBuilder.CloseComponent();
+                formBuilder.CloseElement();
+                formBuilder.AddMarkupContent(8, "\r\n        ");
+                formBuilder.OpenElement(9, "div");
+                formBuilder.AddAttribute(10, "style", "display: flex; flex-wrap: wrap;");
                 foreach (var field in Fields)
                 {
-                    __builder2.OpenElement(11, "div");
+                    formBuilder.OpenElement(11, "div");
                     // Every field needs a SizeHint, otherwise rendering throws.
-                    __builder2.AddAttribute(12, "style", GetDimensionsFromSizeHint(field.SizeHint));
+                    formBuilder.AddAttribute(12, "style", GetDimensionsFromSizeHint(field.SizeHint));
                     if(field.ChildContent is not null)
                     {
                         // Custom child content takes priority over any registered field handler.
-                        __builder2.AddContent(13, field.ChildContent?.Invoke(Data));
+                        formBuilder.AddContent(13, field.ChildContent(Data));
                     }
                     else
                     {
@@ -46,7 +47,7 @@ public class MagicFormEditZone<TItem> : ComponentBase
                         {
                             // Every edit through a handler marks the parent form as having unsaved
                             // changes and re-renders.
-                            __builder2.AddContent(14, handler.GetRenderFragment(field, Data!, () => field.GetValue(), (v) =>
+                            formBuilder.AddContent(14, handler.GetRenderFragment(field, Data!, () => field.GetValue(), (v) =>
                             {
                                 field.SetValue(v);
                                 SetUnsavedChanges();
@@ -58,21 +59,21 @@ public class MagicFormEditZone<TItem> : ComponentBase
                         {
                             // A field with no matching handler shows a message in the form instead
                             // of throwing.
-                            __builder2.OpenElement(15, "p");
-                            __builder2.AddContent(16, "No field editor handler registered for property: ");
-                            __builder2.AddContent(17, field.Key);
-                            __builder2.AddContent(18, " of type: ");
-                            __builder2.AddContent(19, field.Type);
-                            __builder2.AddContent(20, " on object ");
-                            __builder2.AddContent(21, Data!.GetType());
-                            __builder2.CloseElement();
+                            formBuilder.OpenElement(15, "p");
+                            formBuilder.AddContent(16, "No field editor handler registered for property: ");
+                            formBuilder.AddContent(17, field.Key);
+                            formBuilder.AddContent(18, " of type: ");
+                            formBuilder.AddContent(19, field.Type);
+                            formBuilder.AddContent(20, " on object ");
+                            formBuilder.AddContent(21, Data!.GetType());
+                            formBuilder.CloseElement();
                         }
                     }
-                    __builder2.CloseElement();
+                    formBuilder.CloseElement();
                 }
-                __builder2.CloseElement();
+                formBuilder.CloseElement();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
     }
 

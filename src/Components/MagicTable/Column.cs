@@ -53,7 +53,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
         /// Left empty on purpose; the table renders cells from ChildContent, so this component must
         /// add no markup of its own.
         /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
         }
     }

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
@@ -21,56 +22,56 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
         [Parameter]
         public bool Required { get; set; }
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<MudSelect<bool>>(0);
-            __builder.AddAttribute(1, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Value));
+            builder.OpenComponent<MudSelect<bool>>(0);
+            builder.AddAttribute(1, "Value", Value);
             // Changes are forwarded to the parent unchanged, and Value is not updated here. The
             // parent must pass the new value back down or the selection reverts on the next
             // render.
-            __builder.AddAttribute<bool>(2, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<bool>>(EventCallback.Factory.Create<bool>(this, (Func<bool, Task>)(v =>
+            builder.AddAttribute(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, v =>
             {
                 return ValueChanged.InvokeAsync(v);
-            }))));
-            __builder.AddAttribute(3, "Label", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(Label));
+            }));
+            builder.AddAttribute(3, "Label", Label);
             // Immediate is always on, so the parent is notified as soon as the choice changes.
-            __builder.AddAttribute(4, "Immediate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-            __builder.AddAttribute(5, "ReadOnly", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(ReadOnly));
-            __builder.AddAttribute(6, "Required", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Required));
+            builder.AddAttribute(4, "Immediate", true);
+            builder.AddAttribute(5, "ReadOnly", ReadOnly);
+            builder.AddAttribute(6, "Required", Required);
             // Read-only fields use the filled variant, so they look different from editable ones,
             // which are outlined.
-            __builder.AddAttribute(7, "Variant", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Variant>(ReadOnly ? Variant.Filled : Variant.Outlined));
+            builder.AddAttribute(7, "Variant", ReadOnly ? Variant.Filled : Variant.Outlined);
             // Helper text appears only when read-only. Otherwise an empty string is passed, not
             // null.
-            __builder.AddAttribute(8, "HelperText", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(ReadOnly ? "You cannot edit this field" : ""));
+            builder.AddAttribute(8, "HelperText", ReadOnly ? "You cannot edit this field" : "");
 
             //Drop Down values
-            __builder.AddAttribute(9, "ChildContent", (RenderFragment)((__builder2) =>
+            builder.AddAttribute(9, "ChildContent", (RenderFragment)(itemsBuilder =>
             {
                 // Sequence numbers 10 to 18 are fixed, so the True item always comes before the
                 // False item.
-                __builder2.OpenComponent<MudSelectItem<bool>>(10);
-                __builder2.AddAttribute(11, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-                __builder2.AddAttribute(12, "ChildContent", (RenderFragment)((__builder3) =>
+                itemsBuilder.OpenComponent<MudSelectItem<bool>>(10);
+                itemsBuilder.AddAttribute(11, "Value", true);
+                itemsBuilder.AddAttribute(12, "ChildContent", (RenderFragment)(textBuilder =>
                 {
-                    __builder3.AddContent(13, "True");
+                    textBuilder.AddContent(13, "True");
                 }
                 ));
-                __builder2.CloseComponent();
+                itemsBuilder.CloseComponent();
                 // Whitespace markup between the two items. It has no effect on the selected value.
-                __builder2.AddMarkupContent(14, "\r\n    ");
-                __builder2.OpenComponent<MudSelectItem<bool>>(15);
-                __builder2.AddAttribute(16, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(false));
-                __builder2.AddAttribute(17, "ChildContent", (RenderFragment)((__builder3) =>
+                itemsBuilder.AddMarkupContent(14, "\r\n    ");
+                itemsBuilder.OpenComponent<MudSelectItem<bool>>(15);
+                itemsBuilder.AddAttribute(16, "Value", false);
+                itemsBuilder.AddAttribute(17, "ChildContent", (RenderFragment)(textBuilder =>
                 {
-                    __builder3.AddContent(18, "False");
+                    textBuilder.AddContent(18, "False");
                 }
                 ));
-                __builder2.CloseComponent();
+                itemsBuilder.CloseComponent();
             }
             ));
 
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
     }
 }
