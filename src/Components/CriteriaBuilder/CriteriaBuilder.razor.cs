@@ -70,7 +70,7 @@ public class CriteriaBuilder : ComponentBase
     private void RenderStatus(RenderTreeBuilder builder)
     {
         builder.OpenComponent<ActivityStatusView>(0);
-        builder.AddAttribute(1, "Monitor", (IStateMonitor)activityMonitor);
+        builder.AddAttribute(1, "Monitor", activityMonitor);
         builder.AddAttribute(2, "Loaded", (RenderFragment)RenderLoaded);
         builder.AddAttribute(3, "Loading", (RenderFragment)RenderLoading);
         builder.CloseComponent();

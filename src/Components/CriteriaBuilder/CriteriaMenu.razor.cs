@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using Olympic.Modules.CriteriaBuilder.Schema;
 using ZenlaNia.Core.Essentials.Client.Components.Common;
-using ElementReference = Microsoft.AspNetCore.Components.ElementReference;
 
 namespace ZenlaNia.Core.Essentials.Client.Components.CriteriaBuilder;
 
