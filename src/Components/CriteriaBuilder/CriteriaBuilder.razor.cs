@@ -179,9 +179,9 @@ public class CriteriaBuilder : ComponentBase
         SelectedGroup = GroupedAttributes.Keys.FirstOrDefault();
         // The early return for an empty attribute list guarantees at least one group here, so this
         // lookup of the first key cannot miss.
-        var selectedGroups = GroupedAttributes[SelectedGroup].FirstOrDefault();
-        if (selectedGroups != null)
-            SelectedAttribute = selectedGroups.Name;
+        var firstAttribute = GroupedAttributes[SelectedGroup].FirstOrDefault();
+        if (firstAttribute != null)
+            SelectedAttribute = firstAttribute.Name;
 
         return new GroupedSchema(Schema, GroupedAttributes);
     }
@@ -272,7 +272,7 @@ public class CriteriaBuilder : ComponentBase
         {
             // Removals go to a copy because the loop enumerates the original list, and removing
             // from a List<T> during foreach throws.
-            var c = new List<CriteriaExpressionView>(operands);
+            var remaining = new List<CriteriaExpressionView>(operands);
             foreach (CriteriaExpressionView operand in operands)
             {
                 if (IsGroup(operand))
@@ -281,13 +281,13 @@ public class CriteriaBuilder : ComponentBase
                     // through its own Clean call below stays until the next delete cleans again.
                     if (operand.Operands is { } && !operand.Operands.Any())
                     {
-                        c?.Remove(operand);
+                        remaining.Remove(operand);
                         continue;
                     }
                     Clean(operand);
                 }
             }
-            criteria.Operands = c;
+            criteria.Operands = remaining;
         }
     }
 

@@ -207,18 +207,15 @@ namespace ZenlaNia.Core.Essentials.Client.Components.CriteriaBuilder
         private CriteriaExpressionView BuildCriteria(AttributeSchema attribute)
         {
             // Takes the first operation as the default; an attribute with no operations throws here.
-            var criteria = attribute.Operations.First();
-            var result = new CriteriaExpressionView
+            return new CriteriaExpressionView
             {
-                Operator = criteria,
+                Operator = attribute.Operations.First(),
                 AttributeName = attribute.Name,
                 DisplayName = attribute.DisplayName,
                 GroupKey = attribute.GroupingKey,
                 Value = GetDefaultValue(attribute),
                 ParameterValues = new List<object>()
             };
-
-            return result;
         }
 
         private object GetDefaultValue(AttributeSchema attribute)

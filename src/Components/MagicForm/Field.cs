@@ -71,7 +71,7 @@ public class Field<TItem> : FieldBase
         base.OnInitialized();
     }
     
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         
     }
@@ -90,12 +90,12 @@ public static class FieldSizeHintProvider
     {
         // Lists are built on every call; matching is exact, so nullable and non-nullable forms are
         // both listed.
-        List<Type> tinyIntList = new()
+        List<Type> tinyTypeList = new()
         {
             typeof(int), typeof(int?),
             typeof(bool), typeof(bool?)
         };
-        List<Type> smallIntList = new()
+        List<Type> smallTypeList = new()
         {
             typeof(decimal), typeof(decimal?), 
             typeof(double), typeof(double?),
@@ -111,12 +111,12 @@ public static class FieldSizeHintProvider
         //Returns a Tiny for FieldTypes "int" or "bool",
         //Returns a Small for FieldTypes "double", "decimal", "float", "datetime"
         //Returns a Large for Keys containing 'description' or 'note'
-        if (field.Type.TypeMatch(tinyIntList))
+        if (field.Type.TypeMatch(tinyTypeList))
         {
             return FieldSizeHint.Tiny;
         }
 
-        if (field.Type.TypeMatch(smallIntList))
+        if (field.Type.TypeMatch(smallTypeList))
         {
             return FieldSizeHint.Small;
         }

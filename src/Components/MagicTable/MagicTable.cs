@@ -249,9 +249,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
         {
             SearchReaderRequest searchRequest = MapStateToSearchRequest(state);
             SearchResult<TItem> result = await activityMonitor.RunTask(LoadData(searchRequest));
-            var tableData = MapSearchResultToTableData(result);
-
-            return tableData;
+            return MapSearchResultToTableData(result);
         }
 
         /// <summary>
@@ -373,11 +371,11 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
                 .Where(x => !x.Key.StartsWith(tItem.GetType().Name + "."))
                 .ToDictionary(x => x.Key, x => x.Value);
     
-            string underscore = tItem.GetType().Name;
-            currentQuery.Add(underscore + ".Take", searchReaderRequest.Take.ToString());
-            currentQuery.Add(underscore + ".SearchPattern", searchReaderRequest.SearchPattern);
-            currentQuery.Add(underscore + ".Skip", searchReaderRequest.Skip.ToString());
-            currentQuery.Add(underscore + ".SortBy", searchReaderRequest.SortBy);
+            string typeName = tItem.GetType().Name;
+            currentQuery.Add(typeName + ".Take", searchReaderRequest.Take.ToString());
+            currentQuery.Add(typeName + ".SearchPattern", searchReaderRequest.SearchPattern);
+            currentQuery.Add(typeName + ".Skip", searchReaderRequest.Skip.ToString());
+            currentQuery.Add(typeName + ".SortBy", searchReaderRequest.SortBy);
 
             // The first search only reads the address and does not navigate. This avoids rewriting
             // the URL on page load.
@@ -395,41 +393,39 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicTable
 
         private TableData<TItem> MapSearchResultToTableData(SearchResult<TItem> result)
         {
-            var tableData = new TableData<TItem>
+            return new TableData<TItem>
             {
                 Items = result.Content,
                 TotalItems = (int)result.TotalElements
             };
-
-            return tableData; ;
         }
 
         private void HandleLocationChanged(object sender, LocationChangedEventArgs e)
         {
             var tItem = Activator.CreateInstance(typeof(TItem)); 
-            string underscore = tItem.GetType().Name;
+            string typeName = tItem.GetType().Name;
 
             Uri uri = new Uri(NavigationManager.Uri);
             var queryParams = QueryHelpers.ParseQuery(uri.Query)
                 .Where(x => x.Key.StartsWith(tItem.GetType().Name + "."))
                 .ToDictionary(x => x.Key, x => x.Value.ToString());
 
-            if(queryParams.TryGetValue(underscore + ".Take", out string take)){
+            if(queryParams.TryGetValue(typeName + ".Take", out string take)){
                 // Take is read before Skip because the page number is derived from it. For
                 // example, Take=25 and Skip=50 gives page 2. A non-numeric value makes int.Parse
                 // throw, and Take=0 makes the division throw.
                 rowsPerPage = int.Parse(take!);
             }
 
-            if(queryParams.TryGetValue(underscore + ".SortBy", out string sortBy)){
+            if(queryParams.TryGetValue(typeName + ".SortBy", out string sortBy)){
                 sortLabel = sortBy!;
             }
 
-            if(queryParams.TryGetValue(underscore + ".Skip", out string skip)){
+            if(queryParams.TryGetValue(typeName + ".Skip", out string skip)){
                 currentPage = int.Parse(skip!) / rowsPerPage;
             }
 
-            if(queryParams.TryGetValue(underscore + ".SearchPattern", out var searchPattern)){
+            if(queryParams.TryGetValue(typeName + ".SearchPattern", out var searchPattern)){
                 SearchPattern = searchPattern;
             }
         }
