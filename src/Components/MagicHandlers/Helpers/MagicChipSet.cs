@@ -56,7 +56,7 @@ public class MagicChipSet : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<ActivityStatusView>(0);
-        builder.AddAttribute(1, "Monitor", (IStateMonitor)this.activityMonitor);
+        builder.AddAttribute(1, "Monitor", this.activityMonitor);
         builder.AddAttribute(2, "Loaded", (RenderFragment)(loadedBuilder =>
         {
             loadedBuilder.OpenComponent<MudField>(3);
@@ -74,7 +74,7 @@ public class MagicChipSet : ComponentBase
 
                 fieldBuilder.OpenComponent<MudChipSet<string>>(13);
                 fieldBuilder.AddAttribute(14, "AllClosable", true);
-                fieldBuilder.AddAttribute<MudChip<string>>(15, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, Closed));
+                fieldBuilder.AddAttribute(15, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, Closed));
                 fieldBuilder.AddAttribute(16, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
                     // Each stored key is mapped to its display name. A key missing from LookupKeys
@@ -108,7 +108,7 @@ public class MagicChipSet : ComponentBase
                         if (!List.Contains(MapToListValue(item)))
                         {
                             menuBuilder.OpenComponent<MudMenuItem>(23);
-                            menuBuilder.AddAttribute<MouseEventArgs>(24, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Add(item)));
+                            menuBuilder.AddAttribute(24, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Add(item)));
                             menuBuilder.AddAttribute(25, "ChildContent", (RenderFragment)(itemBuilder =>
                             {
                                 itemBuilder.AddContent(26, item);

@@ -72,7 +72,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
             builder.OpenComponent<MudDatePicker>(4);
             builder.AddAttribute(5, "Label", DateLabel);
             builder.AddAttribute(6, "Date", _date);
-            builder.AddAttribute<DateTime?>(7, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, newDate =>
+            builder.AddAttribute(7, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, newDate =>
             {
                 _date = newDate;
                 CombineDateTime();
@@ -92,7 +92,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
                 builder.OpenComponent<MudTimePicker>(15);
                 builder.AddAttribute(16, "Label", TimeLabel);
                 builder.AddAttribute(17, "Time", _time);
-                builder.AddAttribute<TimeSpan?>(18, "TimeChanged", EventCallback.Factory.Create<TimeSpan?>(this, newTime =>
+                builder.AddAttribute(18, "TimeChanged", EventCallback.Factory.Create<TimeSpan?>(this, newTime =>
                 {
                     _time = newTime;
                     CombineDateTime();
@@ -114,7 +114,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
                 builder.AddAttribute(26, "style", "margin: auto; ");
                 builder.OpenComponent<MudIconButton>(27);
                 builder.AddAttribute(28, "Icon", Icons.Material.Filled.RemoveCircle);
-                builder.AddAttribute<MouseEventArgs>(29, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, NullValues));
+                builder.AddAttribute(29, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, NullValues));
                 // The clear button is disabled while Value is null, so there is nothing to clear.
                 builder.AddAttribute(30, "Disabled", CheckIfNull());
                 builder.CloseComponent();
