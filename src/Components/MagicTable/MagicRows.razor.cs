@@ -277,9 +277,9 @@ public partial class MagicRows<TRowType>
       {
           // Replaces every filter; a null or empty list leaves the table unfiltered.
           _filters.Clear();
-          var possibleMap = filters?.ToList() ?? new();
-          if (possibleMap.Any()) 
-              _filters.AddRange(possibleMap);
+          var newFilters = filters?.ToList() ?? new();
+          if (newFilters.Any()) 
+              _filters.AddRange(newFilters);
           await ResetSelectedItemToBulkUpdate();
           // A new sort remakes the table, so its headers start from that sort.
           if (tableSortConfig is not null)
@@ -379,8 +379,7 @@ public partial class MagicRows<TRowType>
       private ExpressionFactory.CriteriaNode RecreateCriteriaExpressionNodeFromFilter(CriteriaRowRequest rowRequest)
       {
           // Unknown item types yield null, and that null is returned to the caller as is.
-          var criteriaNode = CreateNodeFromCriteria(rowRequest.FilterCriteria);
-          return criteriaNode;
+          return CreateNodeFromCriteria(rowRequest.FilterCriteria);
 
           // Recursive: children are rebuilt depth-first, and a child of unknown type is dropped
           // together with its own subtree.
@@ -417,11 +416,11 @@ public partial class MagicRows<TRowType>
               CriteriaFilterCriteriaRequestWithValue<TreeNodeType> request)
           {
               // Every rebuilt node is a constant node carrying the request's value.
-              var _TreeNode = new ExpressionFactory.CriteriaNodeConstant<TreeNodeType>();
-              _TreeNode.Value = request.Value;
+              var treeNode = new ExpressionFactory.CriteriaNodeConstant<TreeNodeType>();
+              treeNode.Value = request.Value;
 
               // Only Date, String and Numeric data types map across; any other type throws.
-              _TreeNode.CriteriaDataType = request.DataType switch
+              treeNode.CriteriaDataType = request.DataType switch
               {
                   CriteriaConditionDataType.Date => CriteriaDataType.Date,
                   CriteriaConditionDataType.String => CriteriaDataType.String,
@@ -429,11 +428,11 @@ public partial class MagicRows<TRowType>
                   _ => throw new ArgumentOutOfRangeException()
               };
 
-              _TreeNode.Name = ZenlaNia.Core.CriteriaModule.Shared.Distillery<TConditionItem>.Brew(request.Name);
+              treeNode.Name = ZenlaNia.Core.CriteriaModule.Shared.Distillery<TConditionItem>.Brew(request.Name);
 
               // Empty, and the NotGreaterThan and NotGreaterThanOrEqual comparators, have no case
               // here and throw.
-              _TreeNode.CriteriaComparisonType = request.CriteriaComparisonType switch
+              treeNode.CriteriaComparisonType = request.CriteriaComparisonType switch
               {
                   CriteriaComparator.Between => CriteriaComparisonType.Between,
                   CriteriaComparator.Equals => CriteriaComparisonType.Equals,
@@ -455,7 +454,7 @@ public partial class MagicRows<TRowType>
                   _ => throw new ArgumentOutOfRangeException()
               };
               
-              return _TreeNode;
+              return treeNode;
           }
       }
 

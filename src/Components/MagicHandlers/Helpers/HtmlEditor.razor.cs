@@ -7,7 +7,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
     public class HtmlEditor : ComponentBase, IDisposable
     {
         [Inject]
-        private IJSRuntime JSRunTime { get; set; }
+        private IJSRuntime JSRuntime { get; set; }
 
         private ElementReference _elementReference { get; set; }
 
@@ -35,7 +35,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 
         protected override void OnInitialized()
         {
-            JSRunTime.InvokeVoidAsync("injectHtmlEditor");
+            JSRuntime.InvokeVoidAsync("injectHtmlEditor");
             base.OnInitialized();
         }
 
@@ -44,7 +44,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 
             if (firstRender)
             {
-                JSRunTime.InvokeVoidAsync("createHtmlEditor", _elementReference, Value, _reference = DotNetObjectReference.Create(this));
+                JSRuntime.InvokeVoidAsync("createHtmlEditor", _elementReference, Value, _reference = DotNetObjectReference.Create(this));
             }
 
             return base.OnAfterRenderAsync(firstRender);

@@ -7,7 +7,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
     public class MarkdownEditor : ComponentBase, IDisposable
     {
         [Inject]
-        private IJSRuntime JSRunTime { get; set; }
+        private IJSRuntime JSRuntime { get; set; }
 
         private ElementReference _elementReference { get; set; }
 
@@ -37,7 +37,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
 
         protected override void OnInitialized()
         {
-            JSRunTime.InvokeVoidAsync("injectMde");
+            JSRuntime.InvokeVoidAsync("injectMde");
             base.OnInitialized();
         }
 
@@ -45,7 +45,7 @@ namespace ZenlaNia.Core.Essentials.Client.Components.MagicHandlers.Helpers
         {
             if (firstRender)
             {
-                JSRunTime.InvokeVoidAsync("createMde", _elementReference, Value, _reference = DotNetObjectReference.Create(this));
+                JSRuntime.InvokeVoidAsync("createMde", _elementReference, Value, _reference = DotNetObjectReference.Create(this));
             }
             
             return base.OnAfterRenderAsync(firstRender);
